@@ -1,0 +1,7 @@
+using Xamarin.Forms;
+using MemoCourses.Models;
+using MemoCourses.ViewModels;
+
+namespace MemoCourses.Helpers
+{
+}

@@ -1,0 +1,16 @@
+using MemoCourses.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MemoCourses.Views
+{
+    [XamlCompilation (XamlCompilationOptions.Compile)]
+    public partial class AidePage05 : ContentPage
+    {
+        public AidePage05 ()
+        {
+            // Loads the caption and screenshot from the XAML; otherwise the page is blank.
+            InitializeComponent ();
+        }
+    }
+}

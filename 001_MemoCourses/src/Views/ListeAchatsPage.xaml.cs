@@ -1,0 +1,610 @@
+using System;
+using System.Collections.Generic;
+using MemoCourses.Models;
+using MemoCourses.ViewModels;
+using Xamarin.Forms;
+using SQLite;
+using Xamarin.Essentials;
+using System.Linq;
+using System.Collections.ObjectModel;
+using Rg.Plugins.Popup.Services;
+using Newtonsoft.Json;
+using MemoCourses.Resx;
+
+using System.Reflection;
+using MemoCourses.Helpers;
+using Newtonsoft.Json.Linq;
+using System.Net.Http;
+using System.IO;
+
+namespace MemoCourses.Views
+{
+    public partial class ListeAchatsPage : ContentPage
+    {
+
+        /// <summary>
+        /// Brings an older local database up to the current schema by adding each missing column.
+        /// Each table is handled in its own try block, so a failure on one table still lets the
+        /// others be upgraded. The method can run again safely, because a column is only added when
+        /// it is absent.
+        /// </summary>
+        private async void majDB()
+        {
+            DatabaseHelperClass Db_Helper = new DatabaseHelperClass();
+
+            // The checkbox colour chosen below depends on the wallpaper. Without a saved
+            // wallpaper, it falls back to wallpapers_2.png.
+            imageName = parametres.WallpaperName;
+
+            if (imageName == null)
+            {
+                imageName = "wallpapers_2.png";
+            }
+
+            try
+            {
+                using (SQLiteConnection con = new SQLiteConnection(App.DB_PATH))
+                {
+
+                    ObservableCollection<Parametre> DB_ParametreList = new ObservableCollection<Parametre>(con.Table<Parametre>().ToList());
+
+                    // This table info is read once, before any ALTER runs. Every check below
+                    // relies on it, so each check must name a different column.
+                    var tableInfo = con.GetTableInfo("Parametre");
+
+                    bool columnExists = tableInfo.Any(x => x.Name.Equals("NameTextSize"));
+                    // A Count of 0 means the Parametre table does not exist yet. In that case
+                    // nothing is altered.
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE Parametre ADD COLUMN NameTextSize string;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("TriAlpha"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE Parametre ADD COLUMN TriAlpha bool;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("SortCat"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE Parametre ADD COLUMN SortCat string;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("SortCatFav"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE Parametre ADD COLUMN SortCatFav string;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("SortCatListFav"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE Parametre ADD COLUMN SortCatListFav string;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("EmptyCartConfirm"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE Parametre ADD COLUMN EmptyCartConfirm bool;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("LogoIsVisible"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE Parametre ADD COLUMN LogoIsVisible bool;");
+                }
+            }
+            catch
+            {
+                await DisplayAlert("Attention", "Problème de mise à jour de la table Parametre, veuillez fermer et redémarrer Memo Courses", "OK");
+            }
+            try
+            {
+                using (SQLiteConnection cnx = new SQLiteConnection(App.DB_PATH))
+                {
+                    ObservableCollection<Panier> DB_PanierList = new ObservableCollection<Panier>(cnx.Table<Panier>().ToList());
+
+                    var tableInfo = cnx.GetTableInfo("Panier");
+
+                    bool columnExists = tableInfo.Any(x => x.Name.Equals("NameFontSize"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        cnx.Execute("ALTER TABLE Panier ADD COLUMN NameFontSize double;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("Prix"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        cnx.Execute("ALTER TABLE Panier ADD COLUMN Prix float;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("TotalArt"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        cnx.Execute("ALTER TABLE Panier ADD COLUMN TotalArt float;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("TotalVisible"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        cnx.Execute("ALTER TABLE Panier ADD COLUMN TotalVisible bool;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("IsMoved"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        cnx.Execute("ALTER TABLE Panier ADD COLUMN IsMoved bool;");
+
+                    // When the column is newly added, existing baskets get a colour matching the
+                    // current wallpaper.
+                    columnExists = tableInfo.Any(x => x.Name.Equals("ColorChkBox"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                    {
+                        cnx.Execute("ALTER TABLE Panier ADD COLUMN ColorChkBox string;");
+
+                        // An unknown wallpaper uses the same colour as wallpapers_2.png.
+                        switch (imageName)
+                        {
+                            case "wallpapers_2.png":
+                                colorChkBox = "#455F60";
+                                break;
+                            case "wallpapers_3.png":
+                                colorChkBox = "#09506B";
+                                break;
+                            case "wallpapers_4.png":
+                                colorChkBox = "#725702";
+                                break;
+                            case "wallpapers_6.png":
+                                colorChkBox = "#424242";
+                                break;
+                            default:
+                                colorChkBox = "#455F60";
+                                break;
+                        }
+                        Db_Helper.ChangeColorChkBoxPanier(colorChkBox);
+                    }
+
+
+                    // The basket checkbox colour is set from the wallpaper on every run, whether
+                    // or not the column was just added.
+                    switch (imageName)
+                    {
+                        case "wallpapers_2.png":
+                            colorChkBox = "#455F60";
+                            break;
+                        case "wallpapers_3.png":
+                            colorChkBox = "#09506B";
+                            break;
+                        case "wallpapers_4.png":
+                            colorChkBox = "#725702";
+                            break;
+                        case "wallpapers_6.png":
+                            colorChkBox = "#424242";
+                            break;
+                        default:
+                            colorChkBox = "#455F60";
+                            break;
+                    }
+                    Db_Helper.ChangeColorChkBoxPanier(colorChkBox);
+
+                }
+            }
+            catch
+            {
+                await DisplayAlert("Attention", "Problème de mise à jour de la table Panier, veuillez fermer et redémarrer Memo Courses", "OK");
+            }
+            try
+            {
+                using (SQLiteConnection con = new SQLiteConnection(App.DB_PATH))
+                {
+                    ObservableCollection<ArtPanier> DB_ArtPanierList = new ObservableCollection<ArtPanier>(con.Table<ArtPanier>().ToList());
+
+                    var tableInfo = con.GetTableInfo("ArtPanier");
+
+                    bool columnExists = tableInfo.Any(x => x.Name.Equals("Prix"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE ArtPanier ADD COLUMN Prix float;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("TotalArt"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE ArtPanier ADD COLUMN TotalArt float;");
+
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("TotalVisible"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE ArtPanier ADD COLUMN TotalVisible bool;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("QteVisible"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE ArtPanier ADD COLUMN QteVisible bool;");
+
+                    // Works the same way as the Panier ColorChkBox step, but for items.
+                    columnExists = tableInfo.Any(x => x.Name.Equals("ColorChkBox"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                    {
+                        con.Execute("ALTER TABLE ArtPanier ADD COLUMN ColorChkBox string;");
+
+                        switch (imageName)
+                        {
+                            case "wallpapers_2.png":
+                                colorChkBox = "#455F60";
+                                break;
+                            case "wallpapers_3.png":
+                                colorChkBox = "#09506B";
+                                break;
+                            case "wallpapers_4.png":
+                                colorChkBox = "#725702";
+                                break;
+                            case "wallpapers_6.png":
+                                colorChkBox = "#424242";
+                                break;
+                            default:
+                                colorChkBox = "#455F60";
+                                break;
+                        }
+                        Db_Helper.ChangeColorChkBoxArtPanier(colorChkBox);
+                    }
+
+
+                    // The item checkbox colour is set from the wallpaper on every run.
+                    switch (imageName)
+                    {
+                        case "wallpapers_2.png":
+                            colorChkBox = "#455F60";
+                            break;
+                        case "wallpapers_3.png":
+                            colorChkBox = "#09506B";
+                            break;
+                        case "wallpapers_4.png":
+                            colorChkBox = "#725702";
+                            break;
+                        case "wallpapers_6.png":
+                            colorChkBox = "#424242";
+                            break;
+                        default:
+                            colorChkBox = "#455F60";
+                            break;
+                    }
+                    Db_Helper.ChangeColorChkBoxArtPanier(colorChkBox);
+
+                }
+            }
+            catch
+            {
+                await DisplayAlert("Attention", "Problème de mise à jour de la table ArtPanier, veuillez fermer et redémarrer Memo Courses", "OK");
+            }
+
+            try
+            {
+                using (SQLiteConnection con = new SQLiteConnection(App.DB_PATH))
+                {
+                    // HistPrix has no column upgrades. It is only created when GetTableInfo
+                    // returns no columns, meaning the table does not exist. The ID key is
+                    // AUTOINCREMENT, so deleted IDs are never reused.
+                    var tableInfo = con.GetTableInfo("HistPrix");
+                    if (tableInfo.Count() == 0)
+                    {
+                        con.Execute("CREATE TABLE HistPrix (ID integer NOT NULL, NomListe varchar, Name varchar, DateModif bigint, Prix float, PRIMARY KEY(ID AUTOINCREMENT))");
+                    }
+                }
+            }
+            catch
+            {
+                await DisplayAlert("Attention", "Problème de mise à jour de la database, veuillez fermer et redémarrer Memo Courses", "OK");
+            }
+
+            try
+            {
+                using (SQLiteConnection con = new SQLiteConnection(App.DB_PATH))
+                {
+                    ObservableCollection<ListeAchats> DB_ListeAchatsList = new ObservableCollection<ListeAchats>(con.Table<ListeAchats>().ToList());
+
+                    var tableInfo = con.GetTableInfo("ListeAchats");
+
+                    bool columnExists = tableInfo.Any(x => x.Name.Equals("TotalAchats"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE ListeAchats ADD COLUMN TotalAchats float;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("SeparateurV"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE ListeAchats ADD COLUMN SeparateurV bool;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("TotalLAV"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE ListeAchats ADD COLUMN TotalLAV bool;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("DeviseV"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE ListeAchats ADD COLUMN DeviseV bool;");
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("ImageShop"));
+                    // ImageShop stores the resized shop photo bytes picked in btnImgShop_Clicked.
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE ListeAchats ADD COLUMN ImageShop byte[];");
+
+
+                    columnExists = tableInfo.Any(x => x.Name.Equals("LogoColWidth"));
+                    if (tableInfo.Count > 0 && !columnExists)
+                        con.Execute("ALTER TABLE ListeAchats ADD COLUMN LogoColWidth int;");
+
+                }
+            }
+            catch
+            {
+                await DisplayAlert("Attention", "Problème de mise à jour de la table ListeAchats, veuillez fermer et redémarrer Memo Courses", "OK");
+            }
+
+        }
+
+
+        /// <summary>
+        /// Copies a list, with its baskets, items and categories, under a name the user types. An
+        /// empty or cancelled name is refused, and so is a name already used by another list.
+        /// </summary>
+        private async void menuItemCopyList_Clicked(object sender, System.EventArgs e)
+        {
+            var menuitem = sender as MenuItem;
+            ListeAchats listeachats = menuitem.BindingContext as ListeAchats;
+            // The source name must be captured here. newlisteachats at line 331 is the same object
+            // as listeachats, so NomListe is overwritten at line 334. The basket, item and
+            // category filters below must match on this saved value.
+            string listeachats_source = listeachats.NomListe;
+
+            string result = await DisplayPromptAsync(AppResources.ListeAchatsPage_SL04, AppResources.ListeAchatsPage_SL05, "OK", "Cancel");
+
+            string newlistname = result;
+
+            // A cancelled prompt returns null and an empty entry returns an empty string. Both
+            // cases are rejected.
+            if (newlistname == "" || newlistname == null)
+            {
+                await DisplayAlert(AppResources.Attention, AppResources.ListeAchatsPage_SL06, "OK");
+            }
+
+            else
+            {
+                DB_ListeAchatsList = dblisteachats.GetAllListeAchats();
+
+                // List names act as keys for baskets, items and categories, so a duplicate name
+                // would merge two lists' contents.
+                var dbnewlisteachats = (from x in DB_ListeAchatsList where x.NomListe == newlistname select x).FirstOrDefault();
+
+                if (dbnewlisteachats != null)
+                {
+                    await DisplayAlert(AppResources.Attention, AppResources.ListeAchatsPage_SL07, "OK");
+                }
+
+                else
+                {
+                    actvIndic.IsRunning = true;
+
+                    newlisteachats = listeachats;
+
+                    // The ID is reset before saving, so the record is not tied to the source row's
+                    // key.
+                    newlisteachats.ID = 0;
+                    newlisteachats.NomListe = newlistname;
+                    // The copy is placed after all existing lists. For example, with 4 lists it
+                    // gets OrdreListe 5.
+                    newlisteachats.OrdreListe = DB_ListeAchatsList.Count + 1;
+
+                    await App.Database.SaveListeAchatsAsync(newlisteachats);
+
+                    ReadAllPanierList dblistpanier = new ReadAllPanierList();
+                    DB_PanierList = dblistpanier.GetAllPanier();
+
+                    if (DB_PanierList.Count() != 0)
+                    {
+                        Panier panier = new Panier();
+                        // Baskets are linked to their list by name only. Every basket of the
+                        // source list is saved again under the new name with its ID reset.
+                        var listepanier_source = from x in DB_PanierList where x.NomListe == listeachats_source select x;
+
+                        if (listepanier_source.Any())
+                        {
+
+                            foreach (Panier p in listepanier_source)
+                            {
+                                panier = p;
+                                panier.ID = 0;
+                                panier.NomListe = newlisteachats.NomListe;
+                                await App.Database.SavePanierAsync(panier);
+                            }
+                        }
+                    }
+
+
+                    ReadAllArtPanierList dblistartpanier = new ReadAllArtPanierList();
+                    DB_ArtPanierList = dblistartpanier.GetAllArtPanier();
+
+                    if (DB_ArtPanierList.Count() != 0)
+                    {
+                        ArtPanier artpanier = new ArtPanier();
+                        // Items are duplicated the same way as baskets, matched on the source list
+                        // name.
+                        var listeartpanier_source = from x in DB_ArtPanierList where x.NomListe == listeachats_source select x;
+
+                        if (listeartpanier_source.Any())
+                        {
+
+                            foreach (ArtPanier ap in listeartpanier_source)
+                            {
+                                artpanier = ap;
+                                artpanier.ID = 0;
+                                artpanier.NomListe = newlisteachats.NomListe;
+                                await App.Database.SaveArtPanierAsync(artpanier);
+                            }
+                        }
+                    }
+
+                    ReadAllCategotriList dblistcat = new ReadAllCategotriList();
+                    DB_CategotriList = dblistcat.GetAllCategotri();
+
+                    if (DB_CategotriList.Count() != 0)
+                    {
+                        Categotri cat = new Categotri();
+                        // Categories are duplicated the same way, so the copy keeps its own
+                        // category order.
+                        var listecat_source = from x in DB_CategotriList where x.NomListe == listeachats_source select x;
+
+                        if (listecat_source.Any())
+                        {
+
+                            foreach (Categotri ca in listecat_source)
+                            {
+                                cat = ca;
+                                cat.ID = 0;
+                                cat.NomListe = newlisteachats.NomListe;
+                                await App.Database.SaveCategotriAsync(cat);
+                            }
+                        }
+                    }
+                    actvIndic.IsRunning = false;
+
+                    // The main page is rebuilt so every view reloads the lists, including the new
+                    // copy.
+                    Application.Current.MainPage.Dispatcher.BeginInvokeOnMainThread(() =>
+                    {
+                        Application.Current.MainPage = new MainPage();
+                    });
+                }
+            }
+        }
+
+
+        private void OnEditSwipeItem_Invoked(object sender, EventArgs e)
+        {
+        }
+
+        private void OnDeleteSwipeItem_Invoked(object sender, EventArgs e)
+        {
+        }
+
+
+        private async void View_TotalCart(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new PanierHistPage());
+        }
+
+
+
+        private async void Change_WallPapers(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new ImagePage());
+        }
+
+        /// <summary>
+        /// Lets the user pick a photo for a list's shop button. The photo is stored shrunk to 50 by
+        /// 50.
+        /// </summary>
+        private async void btnImgShop_Clicked(object sender, EventArgs e)
+        {
+            if (sender is ImageButton)
+            {
+
+                ImageButton pressed = sender as ImageButton;
+
+                // The button's binding context must be a ListeAchats. Any other context does
+                // nothing.
+                var item_btn = pressed.BindingContext as ListeAchats;
+
+
+                if (item_btn != null)
+                {
+
+                    bool result = await DisplayAlert(AppResources.ListeAchatsPage_SL09, AppResources.ListeAchatsPage_SL10, "OK", AppResources.Annuler);
+
+                    if (result)
+                    {
+                        try
+                        { 
+
+                            FileResult file = await MediaPicker.PickPhotoAsync(new MediaPickerOptions
+                            {
+                                Title = "Choisissez une photo"
+                            });
+
+                            // If the picker is cancelled, file is null and this call throws. The
+                            // empty catch below absorbs it, so nothing is saved.
+                            var stream = await file.OpenReadAsync();
+
+                            // Fills the ImageByte field that the resize on the next line reads.
+                            // The order of these two calls must be kept.
+                            ConvertStreamToByteArray(stream);
+
+                            resizedImageByte = await ImageResizer.ResizeImage(ImageByte, 50f, 50f);
+
+                            if (e != null)
+                            {
+                                item_btn.ImageShop = resizedImageByte;
+                            }
+
+
+                            // The list is reloaded after saving and re-sorted with the page's
+                            // current sort choice. That choice is alphabetical when trialpha is
+                            // true, and the user's order (OrdreListe) otherwise.
+                            await App.Database.SaveListeAchatsAsync(item_btn);
+
+                            DB_ListeAchatsList = dblisteachats.GetAllListeAchats();
+
+                            if (trialpha == true)
+                            {
+                                ListeAchatsListView.ItemsSource = DB_ListeAchatsList.OrderBy(i => i.NomListe);
+                            }
+                            else
+                            {
+                                ListeAchatsListView.ItemsSource = DB_ListeAchatsList.OrderBy(i => i.OrdreListe);
+
+                            }
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+            }
+            else
+            {
+                await DisplayAlert("Error", "Sender is not an ImageButton", "OK");
+            }
+        }
+
+
+
+        /// <summary>
+        /// Adds one history entry with the current basket total, stamped with local time. Every
+        /// call adds a new entry, so repeated taps record the same total more than once.
+        /// </summary>
+        private async void Save_TotalCart(object sender, EventArgs e)
+        {
+            DateTime today = DateTime.Now;
+
+            newhistpaniers = new HistPaniers();
+            newhistpaniers.DateModif = today;
+            newhistpaniers.TotalPaniers = total_Paniers;
+
+            await App.Database.SaveHistPaniersAsync(newhistpaniers);
+        }
+
+        /// <summary>
+        /// Reads the stream from its current position to the end and stores the result in
+        /// ImageByte, replacing any previous picture.
+        /// </summary>
+        private void ConvertStreamToByteArray(Stream stream)
+        {
+
+            using (var memoryStream = new MemoryStream())
+            {
+                stream.CopyTo(memoryStream);
+
+                ImageByte = memoryStream.ToArray();
+            }
+
+        }
+
+        /// <summary>
+        /// Returns the bytes of an embedded resource from this page's assembly, or null when no
+        /// resource has that name. The length is cast to int, so the resource must be smaller than
+        /// 2 GB.
+        /// </summary>
+        public Byte[] ImageDataFromResource(string resource)
+        {
+            var assembly = GetType().GetTypeInfo().Assembly;
+
+            byte[] buffer = null;
+
+            using (Stream stream = assembly.GetManifestResourceStream(resource))
+            {
+                if (stream != null)
+                {
+                    long length = stream.Length;
+                    buffer = new byte[length];
+                    // A single Read call is used, so the whole buffer is filled only if the stream
+                    // returns everything in one read.
+                    stream.Read(buffer, 0, (int)length);
+                }
+            }
+            return buffer;
+        }
+    }
+}

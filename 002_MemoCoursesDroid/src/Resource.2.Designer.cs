@@ -1,0 +1,12 @@
+namespace MemoCourses.Droid {
+    public partial class Resource {
+        public partial class Style {
+            static Style() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
+    }
+}
