@@ -8,22 +8,29 @@ using Xamarin.Forms.Xaml;
 namespace MemoCourses.Helpers
 {
     /// <summary>
-    /// Text is the content property, so the key can be given without naming it.
+    /// Text is the content property, so the key can be given without naming it. As
+    /// IMarkupExtension&lt;BindingBase&gt; it gives a binding to LocalizationResourceManager's text,
+    /// which follows a language change.
     /// </summary>
     [ContentProperty("Text")]
-    public class TranslateExtension : IMarkupExtension
+    public class TranslateExtension : IMarkupExtension<BindingBase>
     {
         readonly CultureInfo ci;
-        const string ResourceId = "MemoCourses.Resources.AppResources";
+        const string ResourceId = "MemoCourses.Resx.AppResources";
 
         public TranslateExtension()
         {
             // The culture is read once per extension instance, so a culture change affects only
             // markup evaluated afterwards.
-            ci = Device.Info.CurrentCulture;
+            ci = LocalizationResourceManager.Instance.CurrentCulture;
         }
 
         public string Text { get; set; }
+
+        BindingBase IMarkupExtension<BindingBase>.ProvideValue(IServiceProvider serviceProvider)
+        {
+            return new Binding($"[{Text}]", BindingMode.OneWay, source: LocalizationResourceManager.Instance);
+        }
 
         public object ProvideValue(IServiceProvider serviceProvider)
         {

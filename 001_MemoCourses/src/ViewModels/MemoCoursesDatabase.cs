@@ -366,5 +366,17 @@ namespace MemoCourses.ViewModels
         {
             return _database.DeleteAsync(histpaniers);
         }
+
+        public Task<int> SaveSynchDateTimeAsync(SynchDatime synchdatime)
+        {
+            if (synchdatime.ID != 0)
+            {
+                return _database.UpdateAsync(synchdatime);
+            }
+            else
+            {
+                return _database.InsertAsync(synchdatime);
+            }
+        }
     }
 }

@@ -12,15 +12,14 @@ namespace MemoCourses.Views
     public partial class ListeAchatsPage : ContentPage
     {
         /// <summary>
-        /// Rebuilds the page and reloads its settings, list totals and colours from the database on
-        /// each call. InitializeComponent runs here, so every visit recreates the XAML controls and
-        /// named lookups must be repeated after it.
+        /// Reloads the page's settings, list totals and colours from the database each time the
+        /// page appears. The controls are built once, in the constructor.
         /// </summary>
-        private async void Onappearing()
+        protected override async void OnAppearing()
         {
-            InitializeComponent();
+            base.OnAppearing();
             App.createdFromListeAchats = null;
-            var image = this.FindByName<Image>("wallpaperImage");
+            var image = wallpaperImage;
             if (image != null)
             {
                 image.Source = App.imagename;

@@ -2,7 +2,6 @@ using MemoCourses.Helpers;
 using MemoCourses.Models;
 using MemoCourses.Services;
 using MemoCourses.ViewModels;
-using MemoCourses.Views.popups;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
@@ -182,16 +181,6 @@ namespace MemoCourses.Views
             outerFrame.Content = outerStack;
             cell.View = outerFrame;
             return cell;
-        }
-
-        /// <summary>
-        /// Builds the binding in code that the Translate markup extension would produce in XAML. No
-        /// service provider is passed, so the extension must not depend on one.
-        /// </summary>
-        private static BindingBase Translate(string key)
-        {
-            IMarkupExtension<BindingBase> extension = new TranslateExtension { Text = key };
-            return extension.ProvideValue(null);
         }
 
         /// <summary>

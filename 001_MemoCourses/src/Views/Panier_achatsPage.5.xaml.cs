@@ -1,6 +1,5 @@
 using MemoCourses.Helpers;
 using MemoCourses.Models;
-using MemoCourses.Themes;
 using Plugin.InputKit.Shared.Controls;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using MemoCourses.Helpers;
-using MemoCourses.Menus.Panier_Achats;
 using MemoCourses.Models;
 using MemoCourses.ViewModels;
 using Rg.Plugins.Popup.Extensions;
@@ -8,127 +7,11 @@ using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static SQLite.SQLite3;
 
 namespace MemoCourses.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Panier_achatsPage : ContentPage
 	{
-		ArticleAvecUniteVente_GrpMarch_GrpMag oArtSelected = new Models.ArticleAvecUniteVente_GrpMarch_GrpMag();
-		Panier_achatsViewModel viewModel;
-		public Panier_achatsPage ()
-		{
-			InitializeComponent ();
-		}
-		protected override void OnAppearing()
-		{
-			base.OnAppearing();
-			// The binding context is read again each time the page appears. When it is not the
-			// cart view model, nothing is initialised.
-			viewModel = (BindingContext as MemoCourses.ViewModels.Panier_achatsViewModel);
-			if (viewModel == null) { return; }
-			viewModel.Init();
-		}
-		protected override void OnDisappearing()
-		{
-			base.OnDisappearing();
-			// Same check as on appearing, so leaving the page is skipped when the context is not
-			// the cart view model.
-			viewModel = (BindingContext as MemoCourses.ViewModels.Panier_achatsViewModel);
-			if (viewModel == null) { return; }
-			viewModel.OnDisappearing();
-		}
-		//Panier Achats
-		private void OnEditSwipeItem_Invoked(object sender, EventArgs e)
-		{
-			// The swipe item takes the row's item as its binding context from the cell, so this
-			// cast expects a cart article.
-			var swipeItem = (SwipeItem)sender;
-			var foodItem = (ArticleAvecUniteVente_GrpMarch_GrpMag)swipeItem.BindingContext;
-			EditArticlePanierAchats(foodItem);
-		}
-		private void OnDeleteSwipeItem_Invoked(object sender, EventArgs e)
-		{
-			var swipeItem = (SwipeItem)sender;
-
-			var foodItem = (ArticleAvecUniteVente_GrpMarch_GrpMag)swipeItem.BindingContext;
-			DeleteArticlePanierAchats(foodItem);
-		}
-		private void OnChangeSwipeItem_Invoked(object sender, EventArgs e)
-		{
-			var swipeItem = (SwipeItem)sender;
-			var foodItem = (ArticleAvecUniteVente_GrpMarch_GrpMag)swipeItem.BindingContext;
-			EditChangePanierAchats(foodItem);
-		}
-		private async void EditArticlePanierAchats(ArticleAvecUniteVente_GrpMarch_GrpMag oArtMag)
-		{
-			await Navigation.PushModalAsync(new Panier_achats_article_Edit(oArtMag), true);
-		}
-		private async void DeleteArticlePanierAchats(ArticleAvecUniteVente_GrpMarch_GrpMag oArtMag)
-		{
-			bool ChoixS = await DisplayAlert("Supprimer", "Voulez-vous supprimer cet article de votre panier ?", "Yes", "No");
-			// The item is removed only after the user confirms. Answering No leaves the cart
-			// unchanged.
-			if (ChoixS == true)
-			{
-				await viewModel.Delete_Article_Panier_Achats(oArtMag);
-			}
-
-		}
-		private async void EditChangePanierAchats(ArticleAvecUniteVente_GrpMarch_GrpMag oArtMag)
-		{
-			await Navigation.PushModalAsync(new Changement_article_Page(oArtMag), true);
-		}
-
-		private async void chkBoxPanierOut_CheckChanged(object sender, EventArgs e)
-		{
-			// The count is taken across the whole cart, not just the line that raised the event.
-			int iChecked = viewModel.ListeArticlePanierAchats.Where(x => x.IsChk == true).Count();
-			// Each change that leaves at least one line checked adds another button frame. It is
-			// pinned near the top right: 0.99 and 0.04 are proportional positions, and -1 keeps
-			// the control's own size.
-			if (iChecked > 0 )
-			{
-				Panier_Achats_btn_affichage frame = new();
-				Xamarin.Forms.AbsoluteLayout.SetLayoutBounds(frame, new Rectangle(0.99, 0.04, -1, -1));
-				Xamarin.Forms.AbsoluteLayout.SetLayoutFlags(frame, Xamarin.Forms.AbsoluteLayoutFlags.PositionProportional);
-				LayoutIcon.Children.Add(frame);
-			}
-			else
-			{
-				// Only the last child of the icon layout is removed, and only when no line is left
-				// checked.
-				if (LayoutIcon.Children.Count > 0)
-				{
-				LayoutIcon.Children.RemoveAt(LayoutIcon.Children.Count - 1);
-
-					}
-
-			}
-		}
-		private async void btnImgProduct_Clicked(object sender, EventArgs e)
-		{
-			if (((ImageButton)sender).StyleId == "btnImgProduct")
-			{
-				// The index below depends on the order of the Add calls on the row grid: the text
-				// block goes in first, the total box second and the checkbox third. Reordering
-				// those calls changes which control is read here.
-				var StkArticle = ((Grid)((ImageButton)sender).Parent.Parent.Parent).Children.ToList();
-				var NumericText = StkArticle[1] as Syncfusion.SfNumericTextBox.XForms.SfNumericTextBox;
-				// The quantity is taken from the control's current value rather than from the
-				// bound item, then copied onto the details page's article once that page exists.
-				oArtSelected.QteArt = float.Parse(NumericText.Value.ToString());
-				ArticleAvecUniteVente_GrpMarch_GrpMag oArt = (ArticleAvecUniteVente_GrpMarch_GrpMag)((ImageButton)sender).BindingContext;
-				Detail_Produit popPage = new(oArt); //Transmettre les particularités de l'article
-				// The details page shares this page's view model, so anything it changes reaches
-				// the same cart.
-				popPage.BindingContext = this.BindingContext;
-				popPage.oArticle.QteArt = oArtSelected.QteArt;
-				await Navigation.PushModalAsync(popPage);
-			}
-		}
-
 		//Modèle d'une ligne du panier d'achats
 		private DataTemplate CreatePanierAchatsItemTemplate()
 		{
@@ -292,7 +175,7 @@ namespace MemoCourses.Views
 				chkBoxPanierOut.VerticalOptions = LayoutOptions.Center;
 				chkBoxPanierOut.Margin = new Thickness(0, 0, 0, 0);
 				chkBoxPanierOut.SetValue(Layout.PaddingProperty, new Thickness(25, 15, 10, 15));
-				chkBoxPanierOut.CheckChanged += chkBoxPanierOut_CheckChanged;
+				chkBoxPanierOut.CheckChanged += CheckBoxPanier_Checked;
 				grdArticle.Children.Add(chkBoxPanierOut);
 
 				swipeView.Content = grdArticle;
