@@ -52,6 +52,8 @@ namespace MemoCourses
         public static bool transferArt, transferArtFav;
         public static string listeAchatSrc;
         public static float qteArt;
+        public static Color barBackgroundColor;
+        public static bool ScanModifyProduct, ScanMatchPage;
 
         Models.Parametre parametres; 
 
@@ -271,8 +273,9 @@ namespace MemoCourses
                             // This is the first Database access in the constructor, so it goes
                             // through the first-access branch of the getter and sets DatabaseName
                             // on its own. The later saves use the DatabaseName assigned just
-                            // before each of them.
-                            Database.SaveParametreAsync(parametres);
+                            // before each of them. Each save is waited for, so the menu built
+                            // next reads the saved language.
+                            Database.SaveParametreAsync(parametres).Wait();
                             // On first launch the chosen language is written into all three files.
                             // Whichever file opens later then finds the same saved Language.
                             // DB_PATH and DatabaseName are put back to the phone-language file
@@ -283,7 +286,7 @@ namespace MemoCourses
                             DB_ParametreList = dbparametre.GetAllParametre();
                             parametres = DB_ParametreList[0];
                             parametres.Language = "FR";
-                            Database.SaveParametreAsync(parametres);
+                            Database.SaveParametreAsync(parametres).Wait();
 
 
                             DatabaseName = "MemoCourses_EN.db3";
@@ -291,7 +294,7 @@ namespace MemoCourses
                             DB_ParametreList = dbparametre.GetAllParametre();
                             parametres = DB_ParametreList[0];
                             parametres.Language = "FR";
-                            Database.SaveParametreAsync(parametres);
+                            Database.SaveParametreAsync(parametres).Wait();
 
                             DB_PATH = sv_DB_PATH;
                             DatabaseName = "MemoCourses.db3";
@@ -326,21 +329,21 @@ namespace MemoCourses
                         if (parametres.Language == "")
                         {
                             parametres.Language = "IT";
-                            Database.SaveParametreAsync(parametres);
+                            Database.SaveParametreAsync(parametres).Wait();
                             string sv_DB_PATH = DB_PATH;
                             DatabaseName = "MemoCourses.db3";
                             DB_PATH = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), DatabaseName);
                             DB_ParametreList = dbparametre.GetAllParametre();
                             parametres = DB_ParametreList[0];
                             parametres.Language = "IT";
-                            Database.SaveParametreAsync(parametres);
+                            Database.SaveParametreAsync(parametres).Wait();
 
                             DatabaseName = "MemoCourses_EN.db3";
                             DB_PATH = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), DatabaseName));
                             DB_ParametreList = dbparametre.GetAllParametre();
                             parametres = DB_ParametreList[0];
                             parametres.Language = "IT";
-                            Database.SaveParametreAsync(parametres);
+                            Database.SaveParametreAsync(parametres).Wait();
 
                             DB_PATH = sv_DB_PATH;
                             DatabaseName = "MemoCourses_IT.db3";
@@ -374,14 +377,14 @@ namespace MemoCourses
                         if (parametres.Language == "")
                         {
                             parametres.Language = "EN";
-                            Database.SaveParametreAsync(parametres);
+                            Database.SaveParametreAsync(parametres).Wait();
                             string sv_DB_PATH = DB_PATH;
                             DatabaseName = "MemoCourses_IT.db3";
                             DB_PATH = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), DatabaseName));
                             DB_ParametreList = dbparametre.GetAllParametre();
                             parametres = DB_ParametreList[0];
                             parametres.Language = "EN";
-                            Database.SaveParametreAsync(parametres);
+                            Database.SaveParametreAsync(parametres).Wait();
 
 
                             DatabaseName = "MemoCourses.db3";
@@ -389,7 +392,7 @@ namespace MemoCourses
                             DB_ParametreList = dbparametre.GetAllParametre();
                             parametres = DB_ParametreList[0];
                             parametres.Language = "EN";
-                            Database.SaveParametreAsync(parametres);
+                            Database.SaveParametreAsync(parametres).Wait();
 
                             DB_PATH = sv_DB_PATH;
                             DatabaseName = "MemoCourses_EN.db3";

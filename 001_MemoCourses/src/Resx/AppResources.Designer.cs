@@ -106,6 +106,8 @@ namespace MemoCourses.Resx
         public static string Backup_DatabasePage_SL01 => S();
         public static string Backup_DatabasePage_SL02 => S();
         public static string Backup_DatabasePage_SL03 => S();
+        public static string Backup_LocalPage_L01 => S();
+        public static string Backup_LocalPage_L02 => S();
         public static string BackupPage_Titre => S();
         public static string CategorieEntry_L01 => S();
         public static string CategorieEntry_L02 => S();
@@ -153,10 +155,13 @@ namespace MemoCourses.Resx
         public static string ListeAchatsPage_Menu4 => S();
         public static string ListeAchatsPage_Menu5 => S();
         public static string ListeAchatsPage_Menu6 => S();
+        public static string ListeAchatsPage_SL01 => S();
+        public static string ListeAchatsPage_SL02 => S();
         public static string ListeAchatsPage_SL04 => S();
         public static string ListeAchatsPage_SL05 => S();
         public static string ListeAchatsPage_SL06 => S();
         public static string ListeAchatsPage_SL07 => S();
+        public static string ListeAchatsPage_SL08 => S();
         public static string ListeAchatsPage_SL09 => S();
         public static string ListeAchatsPage_SL10 => S();
         public static string ListeAchatsPage_SL502 => S();
@@ -217,6 +222,8 @@ namespace MemoCourses.Resx
         public static string Panier_panierPage_SL16 => S();
         public static string Panier_panierPage_Titre => S();
         public static string Panier_panierPageSL01 => S();
+        public static string PanierEntry_L01 => S();
+        public static string PanierEntry_L02 => S();
         public static string PanierEntrySL02 => S();
         public static string PanierEntrySL03 => S();
         public static string PanierEntrySL04 => S();
@@ -242,6 +249,7 @@ namespace MemoCourses.Resx
         public static string ParametreDestPage_L14 => S();
         public static string ParametreDestPage_Titre => S();
         public static string ParametrePage_Titre => S();
+        public static string ParametreVersionsPage_Titre => S();
         public static string please_wait => S();
         public static string PopUpCategoryPage_L01 => S();
         public static string PopUpCategoryPage_L02 => S();

@@ -611,10 +611,6 @@ namespace MemoCourses.Views
                     }
                 }
 
-                // The search bar clears App.ArticleSearched, which is a different flag from
-                // App.AchatSearched.
-                App.ArticleSearched = false;
-
             }
             else
             {
@@ -659,8 +655,6 @@ namespace MemoCourses.Views
                     ArtPanierListView.IsGroupingEnabled = false;
                     ArtPanierListView.ItemsSource = catfilteredlist.OrderBy(i => i.Name).ToList();
                 }
-
-                App.ArticleSearched = false;
             }
 
         }
@@ -978,7 +972,7 @@ namespace MemoCourses.Views
             if (img != null)
             {
                 var testBinding = img.BindingContext;
-                await Navigation.PushPopupAsync(new PopupProductPage { BindingContext = ArtPanierListView.SelectedItem });
+                await Navigation.PushPopupAsync(new PopupProductPage { BindingContext = testBinding });
             }
 
 

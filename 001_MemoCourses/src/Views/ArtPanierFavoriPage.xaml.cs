@@ -527,7 +527,6 @@ namespace MemoCourses.Views
                 }
 
                 // This return skips the unfiltered rebuild below, which is only for empty text.
-                App.ArticleSearched = false;
                 return;
             }
             else
@@ -577,8 +576,6 @@ namespace MemoCourses.Views
                     ArtPanierListView.ItemsSource = (List10.OrderBy(i => i.Name)).ToList();
                 }
             }
-
-            App.ArticleSearched = false;
         }
 
         /// <summary>

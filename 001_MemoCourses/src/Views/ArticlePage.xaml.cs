@@ -709,9 +709,8 @@ namespace MemoCourses.Views
             if (btn != null)
             {
                 var stacklayout = btn.BindingContext;
-                // The popup binds to the list's selected item, not to the tapped row's product, so
-                // it shows nothing unless a row is selected.
-                await Navigation.PushPopupAsync(new PopupProductPage { BindingContext = ArticleListView.SelectedItem });
+                // The popup binds to the tapped row's article.
+                await Navigation.PushPopupAsync(new PopupProductPage { BindingContext = stacklayout });
             }
         }
         /// <summary>

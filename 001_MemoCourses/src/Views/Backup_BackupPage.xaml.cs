@@ -16,7 +16,6 @@ namespace MemoCourses.Views
     public partial class Backup_BackupPage : ContentPage
     {
 
-        string backupFolder;
         /// <summary>
         /// This name is captured when the page is built. OnAppearing can later change
         /// App.DatabaseName without updating it.
@@ -113,35 +112,6 @@ namespace MemoCourses.Views
             
         }
 
-        /// <summary>
-        /// Copies the database into a Backup subfolder, replacing any earlier copy. If the source
-        /// file does not exist, nothing is copied, but the busy indicator is still stopped.
-        /// </summary>
-        public void CopyDBToBackupFolder(string dbName)
-        {
-
-            backupFolder = Path.Combine("/data/data/com.TorroTo.memocourses/files", "Backup");
-            if (!Directory.Exists(backupFolder))
-            {
-                Directory.CreateDirectory(backupFolder);
-            }
-            string sourcedb = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), dbName));
-            string localdb = Path.Combine(backupFolder, dbName);
-
-            if (File.Exists(sourcedb))
-            {
-                // The old copy is deleted first because File.Copy without overwrite throws when
-                // the target exists.
-                if (File.Exists(localdb))
-                    File.Delete(localdb);
-
-                File.Copy(sourcedb, localdb);
-
-            }
-
-            actvIndic.IsRunning = false;
-        }
-
         async void btnRestore_Clicked(object sender, EventArgs e)
         {
             bool answer = await DisplayAlert(MemoCourses.Resx.AppResources.Attention, MemoCourses.Resx.AppResources.Backup_BackupPage_SL03, MemoCourses.Resx.AppResources.Oui, MemoCourses.Resx.AppResources.Non);
@@ -158,14 +128,18 @@ namespace MemoCourses.Views
                 try
                 {
                     // The metadata is fetched first so that a missing backup gives a message
-                    // rather than a failed download. Any failure leaves myItem null, which also
-                    // leads to the SL04 branch.
+                    // rather than a failed download. Any failure is reported (SL11) and ends the
+                    // restore.
                     myItem = await App.GraphClient.Me.Drive.Special.AppRoot.ItemWithPath(App.DatabaseName).Request().GetAsync();
                     
                 }
                 catch (Exception)
                 {
+                    actvIndic.IsRunning = false;
+                    fondAI.IsVisible = false;
+                    message.IsVisible = false;
                     await DisplayAlert(MemoCourses.Resx.AppResources.Attention, MemoCourses.Resx.AppResources.Backup_BackupPage_SL11, "OK");
+                    return;
                 }
 
                 Stream fileStream = null;
@@ -192,14 +166,19 @@ namespace MemoCourses.Views
                         fondAI.IsVisible = false;
                         message.IsVisible = false;
                         await DisplayAlert(MemoCourses.Resx.AppResources.Attention, MemoCourses.Resx.AppResources.Backup_BackupPage_SL04, "OK");
+                        return;
                     }
 
                 }
                 catch (Exception ex)
                 {
-                    // A failed download is only reported. The schema steps still run on whatever
-                    // file is in place.
+                    // A failed download is reported and ends the restore: no schema steps, no
+                    // success message.
+                    actvIndic.IsRunning = false;
+                    fondAI.IsVisible = false;
+                    message.IsVisible = false;
                     await DisplayAlert(MemoCourses.Resx.AppResources.Attention, ex.ToString(), "OK");
+                    return;
                 }
 
                 //Paramètres
@@ -430,31 +409,6 @@ namespace MemoCourses.Views
                 // database.
                 Application.Current.MainPage.Dispatcher.BeginInvokeOnMainThread(() => {Application.Current.MainPage = new MainPage();});
                 
-            }
-        }
-
-        /// <summary>
-        /// Requires backupFolder to have been set by CopyDBToBackupFolder. Otherwise Path.Combine
-        /// receives null and throws.
-        /// </summary>
-        public async void RestoreDBToLAD(string dbName)
-        {
-            string localdb = Path.Combine(backupFolder, dbName);
-            string targetdb = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), dbName));
-
-            if (File.Exists(localdb))
-            {
-                // The target is deleted first for the same reason as in CopyDBToBackupFolder.
-                if (File.Exists(targetdb))
-                    File.Delete(targetdb);
-
-                File.Copy(localdb, targetdb);
-
-                await DisplayAlert(MemoCourses.Resx.AppResources.Information, MemoCourses.Resx.AppResources.Backup_BackupPage_SL07, "OK");
-            }
-            else
-            {
-                await DisplayAlert(MemoCourses.Resx.AppResources.Information, MemoCourses.Resx.AppResources.Backup_BackupPage_SL08, "OK");
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Plugin.InputKit.Shared.Controls;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -12,4 +13,18 @@ namespace MemoCourses.Views
     {
         public string ImagePath { get; set; }
     } 
+
+    /// <summary>
+    /// The image search answer that ImageBingPage reads: its results, each with the address of
+    /// the full-size picture.
+    /// </summary>
+    public class ResponseModel
+    {
+        public List<ResponseImage> value { get; set; }
+    }
+
+    public class ResponseImage
+    {
+        public string contentUrl { get; set; }
+    }
 }

@@ -20,10 +20,6 @@ namespace MemoCourses.Views
             base.OnAppearing();
             App.createdFromListeAchats = null;
             var image = wallpaperImage;
-            if (image != null)
-            {
-                image.Source = App.imagename;
-            }
             try
             {
                 DB_ParametreList = dbparametre.GetAllParametre();
@@ -151,6 +147,11 @@ namespace MemoCourses.Views
                     await DisplayAlert("Attention", "Memo Courses va redémarrer pour prendre en compte les nouveaux paramètres", "OK");
                 }
             }
+            // Older databases get their missing columns here, once the settings row is known. majDB
+            // also sets imageName from the saved wallpaper, which the page then shows; the colour
+            // switches below read the same name.
+            majDB();
+            image.Source = imageName;
             // Only the alphabetical sort flag is taken from the freshly read row; the remaining
             // settings are taken from parametres, which refers to the same element 0.
             trialpha = DB_ParametreList[0].TriAlpha;
@@ -199,8 +200,7 @@ namespace MemoCourses.Views
                     this.Advert.IsVisible = true;
                     this.AdvertText1.IsVisible = true;
                     this.AdvertText2.IsVisible = true;
-                    // With hints on and no lists, the hint block replaces the wallpaper. This
-                    // dereferences image even though the lookup above allowed it to be null.
+                    // With hints on and no lists, the hint block replaces the wallpaper.
                     image.IsVisible = false;
                 }
                 else

@@ -21,6 +21,26 @@ namespace MemoCourses.Views
 {
     public partial class ListeAchatsPage : ContentPage
     {
+        ObservableCollection<Parametre> DB_ParametreList = new ObservableCollection<Parametre>();
+        ReadAllParametreList dbparametre = new ReadAllParametreList();
+
+        ObservableCollection<ListeAchats> DB_ListeAchatsList = new ObservableCollection<ListeAchats>();
+        ReadAllListeAchatsList dblisteachats = new ReadAllListeAchatsList();
+
+        ObservableCollection<Panier> DB_PanierList = new ObservableCollection<Panier>();
+        ObservableCollection<ArtPanier> DB_ArtPanierList = new ObservableCollection<ArtPanier>();
+        ObservableCollection<Categotri> DB_CategotriList = new ObservableCollection<Categotri>();
+
+        Parametre parametres;
+        ListeAchats newlisteachats;
+        HistPaniers newhistpaniers;
+        string imageName;
+        string colorChkBox;
+        bool trialpha;
+        private float total_Listes;
+        private float total_Paniers;
+        public byte[] ImageByte;
+        public byte[] resizedImageByte;
 
         /// <summary>
         /// Brings an older local database up to the current schema by adding each missing column.
@@ -451,6 +471,153 @@ namespace MemoCourses.Views
             }
         }
 
+
+        /// <summary>
+        /// Opens the tapped list with its two tabs (to buy, cart). The selection is cleared so the
+        /// same list can be tapped again.
+        /// </summary>
+        private async void ListeAchatsListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            if (e.SelectedItem is ListeAchats listeachats)
+            {
+                ListeAchatsListView.SelectedItem = null;
+                await Navigation.PushAsync(new PanierPage { BindingContext = listeachats });
+            }
+        }
+
+        /// <summary>
+        /// Creates a list under a name the user types, with the same name rules as the copy. The
+        /// list gets one Categotri row per category and one ArtPanier row per article, as
+        /// CategorieEntry and ArticleEntry give every list.
+        /// </summary>
+        private async void ListeAchatsAdded_Clicked(object sender, EventArgs e)
+        {
+            string newlistname = await DisplayPromptAsync(AppResources.ListeAchatsPage_SL01, AppResources.ListeAchatsPage_SL05, "OK", "Cancel");
+            if (newlistname == "" || newlistname == null)
+            {
+                await DisplayAlert(AppResources.Attention, AppResources.ListeAchatsPage_SL06, "OK");
+                return;
+            }
+            DB_ListeAchatsList = dblisteachats.GetAllListeAchats();
+            if (DB_ListeAchatsList.Any(x => x.NomListe == newlistname))
+            {
+                await DisplayAlert(AppResources.Attention, AppResources.ListeAchatsPage_SL07, "OK");
+                return;
+            }
+            actvIndic.IsRunning = true;
+            newlisteachats = new ListeAchats
+            {
+                NomListe = newlistname,
+                OrdreListe = DB_ListeAchatsList.Count + 1,
+                LogoColWidth = parametres.LogoIsVisible ? 55 : 0
+            };
+            await App.Database.SaveListeAchatsAsync(newlisteachats);
+
+            // The categories keep the order in which they were created, as CategorieEntry numbers
+            // a new one after the others.
+            int ordrecat = 1;
+            foreach (Categorie categorie in new ReadAllCategorieList().GetAllCategorie())
+            {
+                await App.Database.SaveCategotriAsync(new Categotri { NomListe = newlistname, NomCat = categorie.NomCat, OrdreCat = ordrecat++, IsActive = true, TxtColor = "Black" });
+            }
+            DB_CategotriList = new ReadAllCategotriList().GetAllCategotri();
+            foreach (Article article in new ReadAllArticleList().GetAllArticle())
+            {
+                Categotri cat = DB_CategotriList.FirstOrDefault(x => x.NomListe == newlistname && x.NomCat == article.NomCat);
+                await App.Database.SaveArtPanierAsync(new ArtPanier(newlistname, article.Name, article.NomCat, cat?.OrdreCat ?? 1, article.UniteMesure, 0, 0, false, false, null, 0, false, false, cat?.IsActive ?? true, App.colorChkBox));
+            }
+            actvIndic.IsRunning = false;
+            OnAppearing();
+        }
+
+        /// <summary>
+        /// Renames a list. The name is the key of its Panier, ArtPanier and Categotri rows, so they
+        /// take the new name too, as CategorieEntry does for a category.
+        /// </summary>
+        private async void menuItemModif_Clicked(object sender, EventArgs e)
+        {
+            ListeAchats listeachats = (sender as MenuItem).BindingContext as ListeAchats;
+            string oldname = listeachats.NomListe;
+            string newlistname = await DisplayPromptAsync(AppResources.Modifier, AppResources.ListeAchatsPage_SL02, "OK", "Cancel", initialValue: oldname);
+            if (newlistname == "" || newlistname == null)
+            {
+                await DisplayAlert(AppResources.Attention, AppResources.ListeAchatsPage_SL06, "OK");
+                return;
+            }
+            if (newlistname == oldname)
+                return;
+            DB_ListeAchatsList = dblisteachats.GetAllListeAchats();
+            if (DB_ListeAchatsList.Any(x => x.NomListe == newlistname))
+            {
+                await DisplayAlert(AppResources.Attention, AppResources.ListeAchatsPage_SL07, "OK");
+                return;
+            }
+            listeachats.NomListe = newlistname;
+            await App.Database.SaveListeAchatsAsync(listeachats);
+            foreach (Panier panier in new ReadAllPanierList().GetAllPanier().Where(x => x.NomListe == oldname))
+            {
+                panier.NomListe = newlistname;
+                await App.Database.SavePanierAsync(panier);
+            }
+            foreach (ArtPanier artpanier in new ReadAllArtPanierList().GetAllArtPanier().Where(x => x.NomListe == oldname))
+            {
+                artpanier.NomListe = newlistname;
+                await App.Database.SaveArtPanierAsync(artpanier);
+            }
+            foreach (Categotri categotri in new ReadAllCategotriList().GetAllCategotri().Where(x => x.NomListe == oldname))
+            {
+                categotri.NomListe = newlistname;
+                await App.Database.SaveCategotriAsync(categotri);
+            }
+            OnAppearing();
+        }
+
+        /// <summary>
+        /// Deletes a list after confirmation, with its Panier, ArtPanier and Categotri rows.
+        /// </summary>
+        private async void menuItemDelete_Clicked(object sender, EventArgs e)
+        {
+            ListeAchats listeachats = (sender as MenuItem).BindingContext as ListeAchats;
+            if (!await DisplayAlert(AppResources.Attention, AppResources.ListeAchatsPage_SL08, AppResources.Oui, AppResources.Non))
+                return;
+            await App.Database.DeleteListeAchatsAsync(listeachats);
+            foreach (Panier panier in new ReadAllPanierList().GetAllPanier().Where(x => x.NomListe == listeachats.NomListe))
+                await App.Database.DeletePanierAsync(panier);
+            foreach (ArtPanier artpanier in new ReadAllArtPanierList().GetAllArtPanier().Where(x => x.NomListe == listeachats.NomListe))
+                await App.Database.DeleteArtPanierAsync(artpanier);
+            foreach (Categotri categotri in new ReadAllCategotriList().GetAllCategotri().Where(x => x.NomListe == listeachats.NomListe))
+                await App.Database.DeleteCategotriAsync(categotri);
+            OnAppearing();
+        }
+
+        private async void menuItemChoixCat_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new CategorieChoixListPage { BindingContext = (sender as MenuItem).BindingContext as ListeAchats });
+        }
+
+        private async void menuItemTriCat_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new CategorieTriListPage { BindingContext = (sender as MenuItem).BindingContext as ListeAchats });
+        }
+
+        private async void menuItemFavoris_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new FavoriListPage { BindingContext = (sender as MenuItem).BindingContext as ListeAchats });
+        }
+
+        private async void ListeAchatsSort_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new ListeAchatTri());
+        }
+
+        /// <summary>
+        /// The popup empties the carts of every list, and can save the total and back up the
+        /// database first.
+        /// </summary>
+        private async void ListeAchatsClearCart_Clicked(object sender, EventArgs e)
+        {
+            await PopupNavigation.Instance.PushAsync(new PopUpEmptyCart());
+        }
 
         private void OnEditSwipeItem_Invoked(object sender, EventArgs e)
         {

@@ -347,9 +347,10 @@ namespace MemoCourses.Views
             // ordercat starts at 1 and is replaced below by the category's place in the target
             // list.
             int ordercat = 1;
-            // The transfer popups set App.transferArt and App.transferArtFav. It is reset here so
+            // The transfer popups set App.transferArt and App.transferArtFav. Both are reset here so
             // a value left over from an earlier move does not let this move through.
             App.transferArt = false;
+            App.transferArtFav = false;
 
             var item = sender as SwipeItem;
 
@@ -600,9 +601,9 @@ namespace MemoCourses.Views
             if (item != null)
             {
 
-                // The popup is bound to the list's selected item, not to the tapped button's item,
-                // so it shows whatever row is currently selected.
-                await Navigation.PushPopupAsync(new PopupProductPage { BindingContext = this.PanierListView.SelectedItem });
+                // The popup shows the tapped button's row; the list's selected item only when the
+                // button has no Achat.
+                await Navigation.PushPopupAsync(new PopupProductPage { BindingContext = item.BindingContext as Achat ?? this.PanierListView.SelectedItem });
 
             }
 

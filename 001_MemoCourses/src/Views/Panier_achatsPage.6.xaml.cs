@@ -174,7 +174,7 @@ namespace MemoCourses.Views
 				chkBoxPanierOut.SetBinding(BindableObject.BindingContextProperty, ".");
 				chkBoxPanierOut.VerticalOptions = LayoutOptions.Center;
 				chkBoxPanierOut.Margin = new Thickness(0, 0, 0, 0);
-				chkBoxPanierOut.SetValue(Layout.PaddingProperty, new Thickness(25, 15, 10, 15));
+				chkBoxPanierOut.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(25, 15, 10, 15));
 				chkBoxPanierOut.CheckChanged += CheckBoxPanier_Checked;
 				grdArticle.Children.Add(chkBoxPanierOut);
 

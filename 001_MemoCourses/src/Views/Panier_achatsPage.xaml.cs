@@ -7,8 +7,6 @@ using MemoCourses.Services;
 using MemoCourses.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syncfusion.SfListView.XForms;
-using Syncfusion.DataSource;
 using Xamarin.Essentials;
 using System.Linq;
 using System.Collections.ObjectModel;

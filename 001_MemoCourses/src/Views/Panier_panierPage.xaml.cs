@@ -784,10 +784,10 @@ namespace MemoCourses.Views
             var Img = sender as ImageButton;
             if (Img != null)
             {
-                var achat = Img.BindingContext;
-                // The popup is bound to the list's selected item, not to the tapped button's own
-                // binding context.
-                await Navigation.PushPopupAsync(new PopupProductPage { BindingContext = PanierListView.SelectedItem });
+                var achat = Img.BindingContext as Models.Achat;
+                // The popup shows the tapped button's row; the list's selected item only when the
+                // button has no Achat.
+                await Navigation.PushPopupAsync(new PopupProductPage { BindingContext = achat ?? PanierListView.SelectedItem });
             }
         }
         #endregion

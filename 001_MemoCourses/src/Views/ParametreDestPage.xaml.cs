@@ -30,18 +30,18 @@ namespace MemoCourses.Views
             InitializeComponent();
 
             // The case labels match only the bare culture names, so "fr-FR" or "en-US" fall to the
-            // default index 0. Each index must follow the order of the Languages list the picker
-            // is bound to.
+            // default index 0. Each index follows the order of the Languages list the picker is
+            // bound to: English 0, Italiano 1, French 2.
             switch (System.Threading.Thread.CurrentThread.CurrentUICulture.Name)
             {
                 case "en":
-                    picker.SelectedIndex = 3;
+                    picker.SelectedIndex = 0;
                     break;
                 case "it":
-                    picker.SelectedIndex = 2;
+                    picker.SelectedIndex = 1;
                     break;
                 case "fr":
-                    picker.SelectedIndex = 1;
+                    picker.SelectedIndex = 2;
                     break;
                 default:
                     picker.SelectedIndex = 0;

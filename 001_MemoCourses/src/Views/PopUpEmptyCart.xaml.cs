@@ -208,9 +208,9 @@ namespace MemoCourses.Views
 
                 foreach (var item in DB_ArtPanierList)
                 {
-                    // Items are matched to cart rows by Name, so every article sharing a name with
-                    // an "In" row is reset.
-                    var paniers = DB_PanierList.Any(x => x.Name == item.Name  && x.InOut == "In");
+                    // Items are matched to cart rows by list and name, so only the articles of the
+                    // emptied carts are reset.
+                    var paniers = DB_PanierList.Any(x => x.NomListe == item.NomListe && x.Name == item.Name  && x.InOut == "In");
                     if (paniers == true)
                     {
                         item.IsChk = false;

@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Linq;
+using Headless;
+using MemoCourses.Views;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MemoCourses.Tests
+{
+    /// <summary>Starts the app as the host does, on a fresh data folder, and drives it as a user.</summary>
+    static class Ui
+    {
+        public static App App;
+        public static MainPage Main => (MainPage)App.MainPage;
+
+        public static App Start()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "memocourses-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            HeadlessPlatform.Init();
+            HeadlessPlatform.Overlays = () => PopupNavigation.Instance.PopupStack;
+            while (PopupNavigation.Instance.PopupStack.Count > 0)
+                PopupNavigation.Instance.PopAsync().Wait();
+            HeadlessPlatform.Answers.Clear();
+            HeadlessPlatform.Questions.Clear();
+            App = new App();
+            HeadlessPlatform.Start(App);
+            return App;
+        }
+
+        public static string Screen => HeadlessPlatform.Render();
+
+        public static Page Current => HeadlessPlatform.CurrentPage;
+
+        public static void Answer(params object[] answers)
+        {
+            foreach (var a in answers)
+                HeadlessPlatform.Answers.Enqueue(a);
+        }
+
+        /// <summary>Taps the menu entry with this text.</summary>
+        public static void Menu(string title)
+        {
+            var menu = (ListView)((ContentPage)Main.Master).FindByName("ListViewMenu");
+            menu.SelectedItem = menu.ItemsSource.Cast<Models.HomeMenuItem>().SingleOrDefault(m => m.Title == title) ?? throw new Exception(string.Join(",", menu.ItemsSource.Cast<Models.HomeMenuItem>().Select(m => m.Title)));
+        }
+
+        public static void Click(string textOrName) => HeadlessPlatform.Find<Button>(textOrName).SendClicked();
+
+        public static void Tool(string textOrIcon)
+        {
+            var page = Current;
+            var item = page.ToolbarItems.Concat(page.Parent is Page p ? p.ToolbarItems : Enumerable.Empty<ToolbarItem>())
+                .First(t => t.Text == textOrIcon || (t.IconImageSource as FileImageSource)?.File == textOrIcon);
+            ((IMenuItemController)item).Activate();
+        }
+    }
+}
