@@ -50,13 +50,27 @@ namespace MemoCourses.Tests
             menu.SelectedItem = menu.ItemsSource.Cast<Models.HomeMenuItem>().SingleOrDefault(m => m.Title == title) ?? throw new Exception(string.Join(",", menu.ItemsSource.Cast<Models.HomeMenuItem>().Select(m => m.Title)));
         }
 
+        /// <summary>Waits for the async handlers the user's action started (they run on the thread pool).</summary>
+        public static void WaitFor(Func<bool> done, int seconds = 10)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!done())
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException("Timed out; screen:\n" + Screen);
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
         public static void Click(string textOrName) => HeadlessPlatform.Find<Button>(textOrName).SendClicked();
 
         public static void Tool(string textOrIcon)
         {
-            var page = Current;
-            var item = page.ToolbarItems.Concat(page.Parent is Page p ? p.ToolbarItems : Enumerable.Empty<ToolbarItem>())
-                .First(t => t.Text == textOrIcon || (t.IconImageSource as FileImageSource)?.File == textOrIcon);
+            var items = Enumerable.Empty<ToolbarItem>();
+            for (Element e = Current; e != null; e = e.Parent)
+                if (e is Page p)
+                    items = items.Concat(p.ToolbarItems);
+            var item = items.First(t => t.Text == textOrIcon || (t.IconImageSource as FileImageSource)?.File == textOrIcon);
             ((IMenuItemController)item).Activate();
         }
     }
