@@ -6,8 +6,10 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 HeadlessPlatform.Init();
+HeadlessPlatform.UseMainLoop();
 HeadlessPlatform.Overlays = () => PopupNavigation.Instance.PopupStack;
 var app = new MemoCourses.App();
 HeadlessPlatform.Start(app);
+HeadlessPlatform.Settle();
 ((MasterDetailPage)app.MainPage).IsPresented = true;
 HeadlessPlatform.Print();

@@ -1,6 +1,7 @@
 // Stands in for the device side of Xamarin.Forms.Forms.Init on Android (AndroidPlatformServices,
 // the device info, the system resources): these machines have no Android, so the platform
-// services are plain .NET: main-thread calls run inline, timers run on System.Threading.Timer.
+// services are plain .NET: main-thread calls go to the main loop (MainLoop.cs), timers tick on
+// System.Threading.Timer and call back on the main loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,7 +24,7 @@ namespace Headless
         public bool IsInvokeRequired => false;
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
         public string RuntimePlatform => Device.Android;
-        public void BeginInvokeOnMainThread(Action action) => action();
+        public void BeginInvokeOnMainThread(Action action) => HeadlessPlatform.OnMainThread(action);
         public Ticker CreateTicker() => new NoTicker();
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
         public string GetHash(string input)
@@ -54,14 +55,14 @@ namespace Headless
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the headless platform");
         public void OpenUriAction(Uri uri) => HeadlessPlatform.Write($"(open {uri})");
 
-        // Calls back after each interval on a pool thread until the callback returns false.
+        // Calls back after each interval, on the main loop, until the callback returns false.
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
             timer = new Timer(_ =>
             {
-                if (callback()) timer.Change(interval, Timeout.InfiniteTimeSpan);
-                else lock (Timers) { Timers.Remove(timer); timer.Dispose(); }
+                HeadlessPlatform.OnMainThread(() => { if (callback()) timer.Change(interval, Timeout.InfiniteTimeSpan);
+                else lock (Timers) { Timers.Remove(timer); timer.Dispose(); } });
             });
             lock (Timers) Timers.Add(timer);
             timer.Change(interval, Timeout.InfiniteTimeSpan);

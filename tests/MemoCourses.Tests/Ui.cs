@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Headless;
 using MemoCourses.Views;
 using Rg.Plugins.Popup.Services;
@@ -17,6 +18,10 @@ namespace MemoCourses.Tests
         public static App App;
         public static MainPage Main => (MainPage)App.MainPage;
 
+        // The app's statics as a new process has them, put back before each start.
+        static readonly FieldInfo[] Statics = typeof(App).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Where(f => !f.IsInitOnly && !f.IsLiteral).ToArray();
+        static readonly object[] Initial = Statics.Select(f => f.GetValue(null)).ToArray();
+
         public static App Start()
         {
             var data = Path.Combine(Path.GetTempPath(), "memocourses-tests", Guid.NewGuid().ToString("N"));
@@ -28,12 +33,19 @@ namespace MemoCourses.Tests
                 PopupNavigation.Instance.PopAsync().Wait();
             HeadlessPlatform.Answers.Clear();
             HeadlessPlatform.Questions.Clear();
+            for (int i = 0; i < Statics.Length; i++)
+                Statics[i].SetValue(null, Initial[i]);
+            HeadlessPlatform.UseMainLoop();
             App = new App();
             HeadlessPlatform.Start(App);
+            Settle();
             return App;
         }
 
-        public static string Screen => HeadlessPlatform.Render();
+        public static string Screen { get { Settle(); return HeadlessPlatform.Render(); } }
+
+        /// <summary>Lets the app finish what the user's last action started.</summary>
+        public static void Settle() => HeadlessPlatform.Settle();
 
         public static Page Current => HeadlessPlatform.CurrentPage;
 
@@ -50,15 +62,17 @@ namespace MemoCourses.Tests
             menu.SelectedItem = menu.ItemsSource.Cast<Models.HomeMenuItem>().SingleOrDefault(m => m.Title == title) ?? throw new Exception(string.Join(",", menu.ItemsSource.Cast<Models.HomeMenuItem>().Select(m => m.Title)));
         }
 
-        /// <summary>Waits for the async handlers the user's action started (they run on the thread pool).</summary>
+        /// <summary>Lets the app run until the condition holds.</summary>
         public static void WaitFor(Func<bool> done, int seconds = 10)
         {
             var end = DateTime.Now.AddSeconds(seconds);
-            while (!done())
+            while (true)
             {
+                Settle();
+                if (done())
+                    return;
                 if (DateTime.Now > end)
                     throw new TimeoutException("Timed out; screen:\n" + Screen);
-                System.Threading.Thread.Sleep(20);
             }
         }
 

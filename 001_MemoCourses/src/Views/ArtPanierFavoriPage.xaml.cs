@@ -283,10 +283,9 @@ namespace MemoCourses.Views
                 var pickerListCat = cats.ToArray();
                 pickerCat.ItemsSource = pickerListCat;
 
-                // AlertMessage in case no Achats or empty FavPanier
-                if ((GroupedAchats == null || GroupedAchats.Count == 0) && DB_AchatsList.Count == 0)
-                {
-                    if (parametres.HelpScreensEnabled)
+                // AlertMessage in case no Achats or empty FavPanier; hidden again once there are
+                // favourites.
+                    if (parametres.HelpScreensEnabled && (GroupedAchats == null || GroupedAchats.Count == 0) && DB_AchatsList.Count == 0)
                     {
                         ImgCartFull.IsVisible = true;
                         TextFavEmptyL1.IsVisible = true;
@@ -304,7 +303,6 @@ namespace MemoCourses.Views
                         pickerCat.IsVisible = true;
                         artPanierSearchBar.IsVisible = true;
                     }
-                }
             }
         }
 

@@ -492,6 +492,8 @@ namespace MemoCourses.Views
                             var ArticleCat = DB_CategotriList.Where(x => x.NomListe == ArtItem.NomListe & x.NomCat == pickerCat.Title).FirstOrDefault();
                             ArtItem.NomCat = _article.NomCat;
                             ArtItem.OrdreCat = ArticleCat.OrdreCat;
+                            ArtItem.UniteMesure = _article.UniteMesure;
+                            ArtItem.Note = _article.Note;
                             await App.Database.SaveArtPanierAsync(ArtItem);
                         }
 
@@ -612,10 +614,9 @@ namespace MemoCourses.Views
                             ReadAllArtPanierList readArtPanier = new ReadAllArtPanierList();
                             DB_ArtPanierList = readArtPanier.GetAllArtPanier();
 
-                            // createdFromListeAchats is "" outside a list flow, not null, so this
-                            // branch is the one usually taken. When no row matches the name in
-                            // that list, no note is written.
-                            if (App.createdFromListeAchats != null)
+                            // Created from a list: the note goes to that list's row only; created
+                            // from the catalogue ("" or null): to every list's row.
+                            if (App.createdFromListeAchats != "" & App.createdFromListeAchats != null)
                             {
                                 var Articlescan = DB_ArtPanierList.Where(x => x.Name == _article.Name & x.NomListe == App.createdFromListeAchats).FirstOrDefault();
                                 if (Articlescan != null)
@@ -657,6 +658,7 @@ namespace MemoCourses.Views
                             {
                                 Paniers.Name = _article.Name;
                                 Paniers.NomCat = _article.NomCat;
+                                Paniers.OrdreCat = DB_CategotriList.Where(x => x.NomListe == Paniers.NomListe & x.NomCat == _article.NomCat).FirstOrDefault().OrdreCat;
                                 Paniers.UniteMesure = _article.UniteMesure;
                                 Paniers.Note = _article.Note;
                                 await App.Database.SavePanierAsync(Paniers);
@@ -672,6 +674,7 @@ namespace MemoCourses.Views
                             {
                                 ArtPaniers.Name = _article.Name;
                                 ArtPaniers.NomCat = _article.NomCat;
+                                ArtPaniers.OrdreCat = DB_CategotriList.Where(x => x.NomListe == ArtPaniers.NomListe & x.NomCat == _article.NomCat).FirstOrDefault().OrdreCat;
                                 ArtPaniers.UniteMesure = _article.UniteMesure;
                                 ArtPaniers.Note = _article.Note;
                                 // Renaming can add a favourite for the chosen list but never

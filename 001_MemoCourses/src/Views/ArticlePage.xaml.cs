@@ -76,6 +76,7 @@ namespace MemoCourses.Views
         {
             base.OnAppearing();
             App.creation_Page = "Article";
+            App.createdFromListeAchats = "";
 
             App.contextImgDisplay = "ArticlePage";
 

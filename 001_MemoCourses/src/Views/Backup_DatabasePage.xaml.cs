@@ -59,6 +59,9 @@ namespace MemoCourses.Views
                 // S'il existe, supprimez la base de données d'origine.
                 if (File.Exists(localFilename))
                 {
+                    // The pooled connections are closed first, or they keep writing to the
+                    // deleted file.
+                    SQLite.SQLiteAsyncConnection.ResetPool();
                     // The current database file is deleted before the copy starts, so if the copy
                     // fails, no local database is left.
                     File.Delete(localFilename);
@@ -86,6 +89,7 @@ namespace MemoCourses.Views
                     }
 
                     // Enregistrer les paramètres linguistiques
+                    parametres = dbparametre.GetAllParametre()[0];
                     parametres.Language = ls_column_isofr;
                     // The saved language is written back into the restored database, so the chosen
                     // display language survives the restore.

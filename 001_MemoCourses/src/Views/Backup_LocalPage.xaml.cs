@@ -11,7 +11,7 @@ namespace MemoCourses.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Backup_LocalPage : ContentPage
     {
-        string backupFolder = Path.Combine("/data/data/com.TorroTo.memocourses/files", "Backup");
+        string backupFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Backup");
 
         public Backup_LocalPage()
         {
@@ -37,7 +37,7 @@ namespace MemoCourses.Views
         public void CopyDBToBackupFolder(string dbName)
         {
 
-            backupFolder = Path.Combine("/data/data/com.TorroTo.memocourses/files", "Backup");
+            backupFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Backup");
             if (!Directory.Exists(backupFolder))
             {
                 Directory.CreateDirectory(backupFolder);
@@ -70,7 +70,9 @@ namespace MemoCourses.Views
 
             if (File.Exists(localdb))
             {
-                // The target is deleted first for the same reason as in CopyDBToBackupFolder.
+                // The target is deleted first for the same reason as in CopyDBToBackupFolder. The
+                // pooled connections are closed first, or they keep writing to the deleted file.
+                SQLite.SQLiteAsyncConnection.ResetPool();
                 if (File.Exists(targetdb))
                     File.Delete(targetdb);
 

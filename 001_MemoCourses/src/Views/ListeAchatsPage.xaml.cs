@@ -687,12 +687,11 @@ namespace MemoCourses.Views
                             }
 
 
-                            // The list is reloaded after saving and re-sorted with the page's
-                            // current sort choice. That choice is alphabetical when trialpha is
-                            // true, and the user's order (OrdreListe) otherwise.
+                            // The shown lists, with their totals, are bound again so the card
+                            // shows the new logo, sorted with the page's current sort choice. That
+                            // choice is alphabetical when trialpha is true, and the user's order
+                            // (OrdreListe) otherwise.
                             await App.Database.SaveListeAchatsAsync(item_btn);
-
-                            DB_ListeAchatsList = dblisteachats.GetAllListeAchats();
 
                             if (trialpha == true)
                             {

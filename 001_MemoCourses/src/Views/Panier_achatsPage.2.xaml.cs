@@ -42,7 +42,8 @@ namespace MemoCourses.Views
         {
 
 
-            Achats = new ObservableCollection<Achat>();
+            // Its own list: the page's Achats is the one shown and must stay so.
+            var Achats = new ObservableCollection<Achat>();
 
             // SortingActivation is fixed at "C", so only the else branch runs, and the grouping
             // sorts by OrdreCat rather than by category name.

@@ -539,13 +539,13 @@ namespace MemoCourses.Views
                             }
                         }
                     }
-                    // After emptying, the cart holds no "In" rows, so the total is reset and
-                    // hidden.
-                    total_Achats = 0;
-                    totaltxt.IsVisible = false;
-                    totalAchats.IsVisible = false;
-                    devisetxt.IsVisible = false;
                 }
+                // After emptying, the cart holds no "In" rows, so the total is reset and hidden,
+                // also when the list has nothing left.
+                total_Achats = 0;
+                totaltxt.IsVisible = false;
+                totalAchats.IsVisible = false;
+                devisetxt.IsVisible = false;
             }// End if answer
         }
 

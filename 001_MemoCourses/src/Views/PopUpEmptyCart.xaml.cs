@@ -120,7 +120,7 @@ namespace MemoCourses.Views
                 parametres.SaveDB = true;
 
                 // backup BD
-                backupFolder = System.IO.Path.Combine("/storage/emulated/0/Android/media/com.TorroTo.memocourses/files", "Backup");
+                backupFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Backup");
                 if (!Directory.Exists(backupFolder))
                 {
                     Directory.CreateDirectory(backupFolder);

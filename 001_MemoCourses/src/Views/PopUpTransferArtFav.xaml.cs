@@ -88,6 +88,12 @@ namespace MemoCourses.Views
                     // Save before closing so the entry exists when the page under the pop-up
                     // reacts to its closing.
                     await App.Database.SavePanierAsync(newPanier);
+                    // The other list's catalogue row shows the item ticked with its quantity, as a
+                    // move leaves it.
+                    _ArtPanier.IsChk = true;
+                    _ArtPanier.QteArt = App.qteArt;
+                    _ArtPanier.QteVisible = true;
+                    await App.Database.SaveArtPanierAsync(_ArtPanier);
                     await PopupNavigation.Instance.PopAsync(true);
                 }
                 else

@@ -43,9 +43,6 @@ namespace MemoCourses.Views
             if (imageArt != null)
             {
                 DB_ImageToError = imageArt.ImageArt;
-                // The stored ID is copied onto the bound article so later actions refer to the
-                // stored record.
-                _article.ID = imageArt.ID;
                 // A freshly captured photo in App.productByte takes precedence over the image
                 // stored with the article.
                 if (App.productByte == null)
@@ -75,7 +72,8 @@ namespace MemoCourses.Views
             }
             else
             {
-                imageByte = ImageDataFromResource("MemoCourses.Assets.Images.appareil_photo.png");
+                // An article not stored yet shows the photo just picked, if any.
+                imageByte = App.productByte ?? ImageDataFromResource("MemoCourses.Assets.Images.appareil_photo.png");
                 resizedImageByte = await ImageResizer.ResizeImage(imageByte, 900, 900);
                 var stream = new MemoryStream(resizedImageByte);
                 productImage.Source = ImageSource.FromStream(() => stream);

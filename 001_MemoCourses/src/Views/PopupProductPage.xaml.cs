@@ -69,7 +69,8 @@ namespace MemoCourses.Views
 
 
 
-            if (articleObj != null)
+            // An article without a picture shows the default icon, as one not found does.
+            if (articleObj?.ImageArt != null)
             {
                 imageByte = articleObj.ImageArt;
 
@@ -112,8 +113,8 @@ namespace MemoCourses.Views
 
             else 
             {
-                // With no matching article the captured photo is not used; the default icon is
-                // always shown here.
+                // With no matching article (or no picture) the captured photo is not used; the
+                // default icon is always shown here.
                 this.imageByte = ImageDataFromResource("MemoCourses.Assets.Images.appareil_photo.png");
 
                 resizedImageByte = await ImageResizer.ResizeImage(this.imageByte, 900, 900);
