@@ -1,7 +1,7 @@
 // Stands in for the Android renderers' drawing: the screen is written as text (title, toolbar,
 // tabs, the views' texts, list rows built from their templates, popups on top), which is what
 // the start prints and the tests read. Views of other assemblies are read by their properties
-// (IsChecked, Text, ItemsSource with ItemTemplate or Columns).
+// (IsChecked, Text, ItemsSource with ItemTemplate or Columns, Groups).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -148,6 +148,16 @@ namespace Headless
             var columns = (Prop(e, "Columns") as IEnumerable)?.Cast<object>().Select(c => Prop(c, "MappingName") as string).ToList();
             if (template == null && columns != null)
                 yield return (new Label { Text = string.Join(" | ", columns) }, true);
+            if (template == null && Prop(e, "Groups") is IEnumerable groups)
+            {
+                foreach (var g in groups)
+                {
+                    yield return (new Label { Text = (string)Prop(g, "Caption") }, true);
+                    foreach (var item in (IEnumerable)Prop(g, "Rows"))
+                        yield return (new Label { Text = string.Join(" | ", columns.Select(c => Prop(item, c))) }, false);
+                }
+                yield break;
+            }
             foreach (var item in (IEnumerable)Prop(e, "ItemsSource"))
             {
                 if (template == null)

@@ -1,6 +1,8 @@
 // Stands in for Syncfusion.SfDataGrid.XForms (not served for this build): a grid of ItemsSource
 // with the columns, grouping, summary row, selection and swipe settings the history and
-// recipients pages set (kept as set). The headless host draws the rows from Columns (MappingName).
+// recipients pages set. Groups does the grid's grouping (by the first GroupColumnDescription,
+// each group under its caption summary row, the {Sum:format} of each summary column filled in);
+// the headless host draws them, and the rows from Columns (MappingName).
 // The user's gestures are methods for the host and tests: TapRow (GridTapped, and single selection
 // unless SelectionMode is None, with SelectionChanged) and SwipeRow (SwipeEnded, and the
 // RightSwipeTemplate view bound to the row, whose buttons the user then taps).
@@ -44,6 +46,12 @@ namespace Syncfusion.SfDataGrid.XForms
         public string MappingName { get; set; }
         public string Format { get; set; }
         public SummaryType SummaryType { get; set; }
+    }
+
+    public class GridGroup
+    {
+        public string Caption { get; set; }
+        public List<object> Rows { get; set; }
     }
 
     public class GridGroupSummaryRow
@@ -106,6 +114,25 @@ namespace Syncfusion.SfDataGrid.XForms
         public event EventHandler<GridTappedEventArgs> GridTapped;
         public event EventHandler<GridSelectionChangedEventArgs> SelectionChanged;
         public event EventHandler<SwipeEndedEventArgs> SwipeEnded;
+
+        /// <summary>The rows by group, in the order of their first row, each with its caption.</summary>
+        public IEnumerable<GridGroup> Groups => GroupColumnDescriptions.Count == 0 ? null :
+            ((IEnumerable)ItemsSource).Cast<object>().GroupBy(r => Value(r, GroupColumnDescriptions[0].ColumnName))
+                .Select(g => new GridGroup { Caption = Caption(g.Key, g.ToList()), Rows = g.ToList() }).ToList();
+
+        static object Value(object row, string name) => row.GetType().GetProperty(name)?.GetValue(row);
+
+        string Caption(object key, List<object> rows)
+        {
+            var caption = (CaptionSummaryRow?.Title ?? "{Key}").Replace("{Key}", key?.ToString());
+            foreach (var c in CaptionSummaryRow?.SummaryColumns ?? new List<GridSummaryColumn>())
+            {
+                var sum = rows.Sum(r => Convert.ToDouble(Value(r, c.MappingName)));
+                var format = c.Format?.Trim('{', '}').Split(':');
+                caption = caption.Replace("{" + c.Name + "}", format?.Length == 2 && format[0] == "Sum" ? sum.ToString(format[1]) : sum.ToString());
+            }
+            return caption;
+        }
 
         object Row(int index) => ((IEnumerable)ItemsSource).Cast<object>().ElementAt(index);
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Headless;
 using MemoCourses.Models;
+using MemoCourses.Resx;
 using MemoCourses.Views;
 using CheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
 using SkiaSharp;
@@ -250,8 +251,9 @@ namespace MemoCourses.Tests
             Start("Maison");
             Item("Maison", "Lait", "In", 2, 3);
             Back("Maison");
-            App.Database.SaveHistPaniersAsync(new HistPaniers { DateModif = DateTime.Now.AddMonths(-1), TotalPaniers = 4 }).Wait();
-            App.Database.SaveHistPaniersAsync(new HistPaniers { DateModif = DateTime.Now.AddMonths(-2), TotalPaniers = 7 }).Wait();
+            var month = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(-1);
+            App.Database.SaveHistPaniersAsync(new HistPaniers { DateModif = month.AddDays(1), TotalPaniers = 4 }).Wait();
+            App.Database.SaveHistPaniersAsync(new HistPaniers { DateModif = month, TotalPaniers = 7 }).Wait();
             Ui.Tool("Enregistrer le total des paniers");
             Ui.WaitFor(() => All<HistPaniers>().Length == 3);
             Assert.Equal(6, All<HistPaniers>().Last().TotalPaniers);
@@ -261,6 +263,8 @@ namespace MemoCourses.Tests
             HistPaniers[] Rows() => ((IEnumerable)grid.ItemsSource).Cast<HistPaniers>().ToArray();
             Assert.Equal(new float[] { 7, 4, 6 }, Rows().Select(h => h.TotalPaniers));
             Assert.Contains("| 6\n", Ui.Screen);
+            foreach (var (key, sum) in new[] { (new HistPaniers { DateModif = month }.GroupKey, 11.0), (Rows()[2].GroupKey, 6.0) })
+                Assert.Contains($"# {key}       {AppResources.PanierHistPage_SL01} : {sum:c}\n", Ui.Screen);
 
             First<Button>(grid.SwipeRow(1)).SendClicked();
             Ui.WaitFor(() => Rows().Length == 2);
