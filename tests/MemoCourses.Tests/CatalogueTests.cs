@@ -76,6 +76,16 @@ namespace MemoCourses.Tests
             SaveArticle(name, cat, note, fav);
         }
 
+        static void AddUnit(string name)
+        {
+            Ui.Menu("Unités de mesure");
+            Ui.Tool("plus.png");
+            Ui.WaitFor(() => Ui.Current is NewItemPage);
+            Descendant<Entry>(Ui.Current).Text = name;
+            Ui.Tool("save.png");
+            Ui.WaitFor(() => Ui.Current is UnitPage);
+        }
+
         static void Swipe(string name, bool edit)
         {
             var view = (SwipeView)((ViewCell)Row(HeadlessPlatform.Find<ListView>("ArticleListView"), name)).View;
@@ -244,7 +254,7 @@ namespace MemoCourses.Tests
         public void Job3_EditAndRenameCarryToTheListsRows()
         {
             Setup();
-            App.Database.SaveUnitAsync(new Unit { UniteMesure = "kg" }).Wait(); // stands for a bundled unit
+            AddUnit("kg");
             AddToList("Maison", "Pomme");
             Ui.Menu("Articles");
             Swipe("Pomme", true);
@@ -417,19 +427,20 @@ namespace MemoCourses.Tests
         }
 
         [Fact]
-        public void Job10_UnitsPageListsItsItemsAndAddsOne()
+        public void Job10_AUnitAddedOnTheUnitsPageIsKeptAndChosenForAnArticle()
         {
             Ui.Start();
+            NewCategory("Fruits");
+            AddUnit("botte");
+            Ui.Start(sameFolder: true);
             Ui.Menu("Unités de mesure");
-            var before = Lines.Count(l => l.StartsWith("- "));
+            ListIs("- botte");
+            Ui.Menu("Articles");
             Ui.Tool("plus.png");
-            Ui.WaitFor(() => Ui.Current is NewItemPage);
-            Descendant<Entry>(Ui.Current).Text = "botte";
-            Ui.Tool("save.png");
-            Ui.WaitFor(() => Ui.Current is UnitPage);
-            Assert.Equal(before + 1, Lines.Count(l => l.StartsWith("- ")));
-            Assert.Equal("- botte", Lines.Last(l => l.StartsWith("- ")));
-            Assert.Contains(Xamarin.Forms.DependencyService.Get<Services.IDataStore<Item>>().GetItemsAsync().Result, i => i.Text == "botte");
+            Ui.WaitFor(() => Ui.Current is ArticleEntry);
+            Assert.Equal(new[] { "botte" }, HeadlessPlatform.Find<Picker>("pickerUnit").ItemsSource.Cast<string>());
+            SaveArticle("Radis", "Fruits", unit: "botte");
+            Assert.Equal("botte", App.Database.GetArticleAsync().Result.Single(a => a.Name == "Radis").UniteMesure);
         }
     }
 }

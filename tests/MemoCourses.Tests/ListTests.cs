@@ -167,6 +167,11 @@ namespace MemoCourses.Tests
             tabs = (ArtPanierPage)Ui.Current.Parent;
             tabs.CurrentPage = tabs.Children[1];
             See("- [image] | Eau | [ ]\n- [] | Poires | 1 | [x]\n- [image] | Pommes | 1 | [x]");
+
+            // Its + opens the editor on a new article, which has nothing to delete.
+            Ui.Tool("plus.png");
+            Until(() => Ui.Current is ArticleEntry);
+            Assert.DoesNotContain(Ui.Current.ToolbarItems, t => (t.IconImageSource as FileImageSource)?.File == "delete.png");
         }
 
         [Fact]
@@ -409,7 +414,7 @@ namespace MemoCourses.Tests
         [Fact]
         public void SharingSendsTheListGroupedByCategoryAndAnEmptyListGetsTheAlert()
         {
-            Open();
+            Open(p => p.EmptyCartConfirm = true);
             Ui.Tool("Share.png");
             Until(() => HeadlessPlatform.Questions.Any(q => q.Message == "Il n'y a aucun article à partager."));
             Add("Pommes", "Poires", "Eau");
@@ -427,6 +432,15 @@ namespace MemoCourses.Tests
             // The list shown still follows the items after a share.
             Tick("Pommes");
             Gone("Pommes");
+
+            // Shared right after "Vider la liste" (Oui): the list is empty, so the alert and no share.
+            Ui.Answer(true);
+            Ui.Tool("Vider la liste");
+            Until(() => Paniers().Count == 0);
+            Console.SetOut(shared = new StringWriter());
+            try { Ui.Tool("Share.png"); Until(() => HeadlessPlatform.Questions.Count(q => q.Message == "Il n'y a aucun article à partager.") == 2); }
+            finally { Console.SetOut(console); }
+            Assert.DoesNotContain("Share:", shared.ToString());
         }
 
         [Fact]

@@ -22,11 +22,15 @@ namespace MemoCourses.Tests
         static readonly FieldInfo[] Statics = typeof(App).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Where(f => !f.IsInitOnly && !f.IsLiteral).ToArray();
         static readonly object[] Initial = Statics.Select(f => f.GetValue(null)).ToArray();
 
-        public static App Start()
+        /// <summary>Starts on a fresh data folder, or on the last one as a new process would.</summary>
+        public static void Start(bool sameFolder = false)
         {
-            var data = Path.Combine(Path.GetTempPath(), "memocourses-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            if (!sameFolder)
+            {
+                var data = Path.Combine(Path.GetTempPath(), "memocourses-tests", Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(data);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            }
             HeadlessPlatform.Init();
             HeadlessPlatform.Overlays = () => PopupNavigation.Instance.PopupStack;
             while (PopupNavigation.Instance.PopupStack.Count > 0)
@@ -38,8 +42,9 @@ namespace MemoCourses.Tests
             HeadlessPlatform.UseMainLoop();
             App = new App();
             HeadlessPlatform.Start(App);
+            // The last start's pages may still take messages (a new process has none): collect them.
+            GC.Collect();
             Settle();
-            return App;
         }
 
         public static string Screen { get { Settle(); return HeadlessPlatform.Render(); } }

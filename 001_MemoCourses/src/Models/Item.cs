@@ -1,7 +1,7 @@
 namespace MemoCourses.Models
 {
     /// <summary>
-    /// An entry of the items and units screens, kept in the in-memory data store.
+    /// An entry of the items and units screens; the data store keeps it as a Unit row.
     /// </summary>
     public class Item
     {

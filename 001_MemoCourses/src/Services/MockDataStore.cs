@@ -1,25 +1,24 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using MemoCourses.Models;
 
 namespace MemoCourses.Services
 {
     /// <summary>
-    /// Item store held in memory, empty at start; App registers it with the DependencyService.
+    /// Item store of the units page; App registers it with the DependencyService. Each item is a
+    /// row of the Unit table (its Text the unit's UniteMesure), which the unit pickers read.
     /// </summary>
     public class MockDataStore : IDataStore<Item>
     {
-        readonly List<Item> items = new List<Item>();
-
-        public Task<bool> AddItemAsync(Item item)
+        public async Task<bool> AddItemAsync(Item item)
         {
-            items.Add(item);
-            return Task.FromResult(true);
+            return await App.Database.SaveUnitAsync(new Unit { UniteMesure = item.Text }) == 1;
         }
 
-        public Task<IEnumerable<Item>> GetItemsAsync(bool forceRefresh = false)
+        public async Task<IEnumerable<Item>> GetItemsAsync(bool forceRefresh = false)
         {
-            return Task.FromResult<IEnumerable<Item>>(items.ToArray());
+            return (await App.Database.GetUnitAsync()).Select(u => new Item { Text = u.UniteMesure });
         }
     }
 }

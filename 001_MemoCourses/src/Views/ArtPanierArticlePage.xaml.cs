@@ -800,6 +800,7 @@ namespace MemoCourses.Views
             // This records the list the new article should go into, and OnAppearing clears it when
             // the page shows again.
             App.createdFromListeAchats =  App.currentListeAchat;
+            App.AddArticle = true;
             await Navigation.PushAsync(new ArticleEntry());
         }
 

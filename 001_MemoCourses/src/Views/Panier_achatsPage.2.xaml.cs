@@ -640,6 +640,8 @@ namespace MemoCourses.Views
 
         private async void IconShare_Clicked(object sender, EventArgs e)
         {
+            // Read again: "Vider la liste" deletes the rows without refreshing this list.
+            DB_PanierList = dbpanier.GetAllPanier();
             var queryI = DB_PanierList.Where(x => x.NomListe == App.currentListeAchat & x.InOut == "Out");
             if (queryI.Any())
             {
