@@ -80,8 +80,8 @@ namespace MemoCourses.Tests
             Open("Listes de courses", "Maison", typeof(Panier_achatsPage));
             var locked = (VisualElement)typeof(Panier_achatsPage).GetField("CircleBtnLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Ui.Current);
             Ui.WaitFor(() => locked.IsVisible);
-            Assert.DoesNotContain(AppResources.Panier_achatsPage_Avert01, Ui.Screen);
-            Ui.Tool(AppResources.Panier_achatsPage_Menu01);
+            Assert.DoesNotContain("La liste est vide.", Ui.Screen);
+            Ui.Tool("Vider la liste");
             Ui.WaitFor(() => Asked(AppResources.Panier_achatsPage_SL06));
         }
 
@@ -144,7 +144,7 @@ namespace MemoCourses.Tests
             Assert.Contains("<wallpapers_3.png>", Ui.Screen);
             Assert.Equal("#09506B", App.Database.GetArtPanierAsync().Result.Single().ColorChkBox);
 
-            Ui.Tool(AppResources.ListeAchatsPage_Menu2A);
+            Ui.Tool("Fond d'écran");
             Rebuilt(() => TapImage("image4"));
             Assert.Equal("wallpapers_4.png", Param.WallpaperName);
             Ui.WaitFor(() => Nav.BarBackgroundColor == Color.FromHex("#725702"));
@@ -192,7 +192,7 @@ namespace MemoCourses.Tests
 
             Ui.Menu("Sauvegarde / Restauration");
             Ui.Answer(true);
-            Ui.Click(AppResources.Backup_BackupPage_L04);
+            Ui.Click("Se déconnecter");
             Ui.WaitFor(() => !Ui.App.IsSignedIn);
             Assert.True(Asked(AppResources.Backup_BackupPage_SL10));
             Assert.DoesNotContain("Marie", Ui.Screen);
@@ -351,8 +351,8 @@ namespace MemoCourses.Tests
                     var label = HeadlessPlatform.Find<Label>(link);
                     ((TapGestureRecognizer)label.GestureRecognizers[0]).SendTapped(label);
                 }
-                Ui.Click(AppResources.AboutPage_L02);
-                Ui.Click(AppResources.AboutPage_L03);
+                Ui.Click("Voir sur Google Play");
+                Ui.Click("Visiter le site web");
             }
             finally { Console.SetOut(console); }
             Assert.Equal("Email to: support@editor.example\nSubject: " + AppResources.AboutPage_SL01 + "\n\nBrowser: https://www.editor.example/\n"

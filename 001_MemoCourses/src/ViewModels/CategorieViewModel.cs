@@ -1,13 +1,10 @@
 namespace MemoCourses.ViewModels
 {
     /// <summary>
-    /// Categories screen model that only sets the title shown.
+    /// Categories screen model: the binding context of CategoriePage, which takes its title from
+    /// its resource.
     /// </summary>
     class CategorieViewModel : BaseViewModel
     {
-        public CategorieViewModel()
-        {
-            Title = "Categories";
-        }
     }
 }

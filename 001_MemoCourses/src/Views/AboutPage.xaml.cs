@@ -13,7 +13,6 @@ using MemoCourses.Models;
 namespace MemoCourses.Views
 {
     [DesignTimeVisible(false)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AboutPage : ContentPage
     {
         List<string> adresses;

@@ -60,15 +60,7 @@ namespace MemoCourses.Views
                 }
                 if (!unknown_barcode)
                 {
-                    // A number the format can't carry fails to encode: same alert, barcode hidden.
-                    try { viewresult(); }
-                    catch (Exception)
-                    {
-                        barcode.IsVisible = false;
-                        await DisplayAlert(MemoCourses.Resx.AppResources.Attention,
-                            MemoCourses.Resx.AppResources.FidelityCardScanPage_SL01, "OK");
-                        return;
-                    }
+                    viewresult();
                     ButtonScanDefault.Text = MemoCourses.Resx.AppResources.FidelityCardScanPage_SL02;
                     // This overwrites the text set by viewresult with the stored number, so a
                     // 12-digit card shows without its leading zero.
@@ -92,17 +84,9 @@ namespace MemoCourses.Views
                     await Navigation.PopModalAsync();
                     App._barcode = result.Text;
                     App._barcodeformat = result.BarcodeFormat;
+                    viewresult();
                     // Saving runs after viewresult, so a 12-digit scan is stored as its 13-digit
-                    // zero-padded form. A code that can't be shown (it fails to encode) gets the
-                    // unrecognised-format alert and is not saved.
-                    try { viewresult(); }
-                    catch (Exception)
-                    {
-                        barcode.IsVisible = false;
-                        await DisplayAlert(MemoCourses.Resx.AppResources.Attention,
-                            MemoCourses.Resx.AppResources.FidelityCardScanPage_SL01, "OK");
-                        return;
-                    }
+                    // zero-padded form.
                     savecard();
                 });
             };

@@ -65,14 +65,8 @@ namespace MemoCourses.Views
             }
 
             if (!unknown_barcode)
-                // normal check; a number the format can't carry (e.g. a wrong EAN-13 check digit)
-                // fails to encode and gets the same warning, the barcode staying hidden.
-                try { viewresult(); }
-                catch (Exception)
-                {
-                    barcode.IsVisible = false;
-                    await DisplayAlert(Resx.AppResources.Attention, Resx.AppResources.FidelityCardViewPage_SL01, "OK");
-                }
+                // normal check
+                viewresult();
         }
         void viewresult()
         {

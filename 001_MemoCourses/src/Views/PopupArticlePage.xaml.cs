@@ -37,7 +37,7 @@ namespace MemoCourses.Views
 
             Byte[] DB_ImageToError = null;
             // Articles are matched by name only; with duplicate names the first stored one
-            // supplies the ID and image.
+            // supplies the image.
             Models.Article imageArt = DB_ArticleList
                                .Where(x => x.Name == _article.Name).FirstOrDefault();
             if (imageArt != null)
