@@ -7,8 +7,8 @@ using MemoCourses.ViewModels;
 namespace MemoCourses.Views
 {
     /// <summary>
-    /// Menu pages FavoriPage, CategorieTriPage and CategorieChoixPage: the shopping lists in the
-    /// user's order; a tap opens the page of that list that ListePage gives.
+    /// Menu pages FavoriPage, CategorieTriPage, CategorieChoixPage and FidelityCardPage: the
+    /// shopping lists in the user's order; a tap opens the page of that list that ListePage gives.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public abstract partial class ListesMenuPage : ContentPage
@@ -25,6 +25,10 @@ namespace MemoCourses.Views
         {
             base.OnAppearing();
             ListeAchatsListView.ItemsSource = new ReadAllListeAchatsList().GetAllListeAchats().OrderBy(i => i.OrdreListe).ToList();
+            if (Parent is NavigationPage navigationPage)
+            {
+                navigationPage.BarBackgroundColor = Color.FromHex(App.colorChkBox);
+            }
         }
 
         async void ListeAchatsListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
@@ -54,5 +58,11 @@ namespace MemoCourses.Views
     {
         public CategorieChoixPage() : base(Resx.AppResources.MenuPage_SL34) { }
         protected override Page ListePage(ListeAchats liste) => new CategorieChoixListPage { BindingContext = liste };
+    }
+
+    public class FidelityCardPage : ListesMenuPage
+    {
+        public FidelityCardPage() : base(Resx.AppResources.MenuPage_SL38) { }
+        protected override Page ListePage(ListeAchats liste) => new FidelityCardScanPage { BindingContext = liste };
     }
 }
