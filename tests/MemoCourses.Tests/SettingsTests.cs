@@ -302,8 +302,7 @@ namespace MemoCourses.Tests
         public void RecipientsAreAddedCheckedEditedAndDeleted()
         {
             Ui.Start();
-            var shown = Ui.Main.NavigateFromMenu((int)MenuData.MenuItemType.Destinataire);
-            Ui.WaitFor(() => shown.IsCompleted);
+            Ui.Menu("Destinataires");
             Ui.Tool("plus.png");
             SaveRecipient("Paul", "paul@mail.fr");
             Ui.Tool("plus.png");

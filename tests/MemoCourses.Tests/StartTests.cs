@@ -17,9 +17,9 @@ namespace MemoCourses.Tests
             var screen = Ui.Screen;
 
             var menu = (ListView)((ContentPage)Ui.Main.Master).FindByName("ListViewMenu");
-            Assert.Equal(12, menu.ItemsSource.Cast<HomeMenuItem>().Count());
+            Assert.Equal(13, menu.ItemsSource.Cast<HomeMenuItem>().Count());
             foreach (var entry in new[] { "Listes de courses", "Favoris", "Articles", "Catégories", "Tri des catégories", "Choix des catégories",
-                "Unités de mesure", "Sauvegarde / Restauration", "Cartes de fidélité", "Aide", "Paramètres", "À propos" })
+                "Unités de mesure", "Destinataires", "Sauvegarde / Restauration", "Cartes de fidélité", "Aide", "Paramètres", "À propos" })
                 Assert.Contains(entry, screen);
             Assert.IsType<ListeAchatsPage>(Ui.Current);
             Assert.Contains("Touchez + pour créer une liste.", screen);
@@ -35,6 +35,7 @@ namespace MemoCourses.Tests
         [InlineData("Tri des catégories", typeof(CategorieTriPage))]
         [InlineData("Choix des catégories", typeof(CategorieChoixPage))]
         [InlineData("Unités de mesure", typeof(UnitPage))]
+        [InlineData("Destinataires", typeof(DestinatairePage))]
         [InlineData("Sauvegarde / Restauration", typeof(BackupPage))]
         [InlineData("Cartes de fidélité", typeof(FidelityCardPage))]
         [InlineData("Aide", typeof(AidePage))]

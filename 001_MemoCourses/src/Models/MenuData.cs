@@ -5,7 +5,7 @@ namespace MemoCourses
     /// <summary>
     /// MainPage's names for the menu ids of Models.MenuItemType (MainPage sits outside the Models
     /// namespace). Tutorial is the id under which MainPage keeps its first page, the lists page, so
-    /// it is the Listes entry; Destinataire and ListAchats have no menu entry.
+    /// it is the Listes entry; ListAchats has no menu entry.
     /// </summary>
     public static class MenuData
     {
@@ -18,12 +18,12 @@ namespace MemoCourses
             CategorieTri = (int)M.Tri_des_categories,
             CategorieChoix = (int)M.Choix_des_categories,
             Unit = (int)M.Unites_mesure,
+            Destinataire = (int)M.Destinataire,
             Backup = (int)M.Backup_Restore,
             FidelityCard = (int)M.FidelityCard,
             Aide = (int)M.Aide,
             Parametre = (int)M.Parametres,
             About = (int)M.About,
-            Destinataire,
             ListAchats
         }
     }

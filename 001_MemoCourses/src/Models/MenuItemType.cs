@@ -13,6 +13,7 @@ namespace MemoCourses.Models
         Tri_des_categories,
         Choix_des_categories,
         Unites_mesure,
+        Destinataire,
         Backup_Restore,
         FidelityCard,
         Aide,

@@ -77,6 +77,7 @@ namespace MemoCourses.Resx
         public static string MenuPage_SL33 => S();
         public static string MenuPage_SL34 => S();
         public static string MenuPage_SL35 => S();
+        public static string MenuPage_SL36 => S();
         public static string MenuPage_SL37 => S();
         public static string MenuPage_SL38 => S();
         public static string MenuPage_SL39 => S();

@@ -97,6 +97,7 @@ namespace MemoCourses.Views
                 new HomeMenuItem() {Id = MenuItemType.Tri_des_categories, Title =Resx.AppResources.MenuPage_SL33,IconFileName= "tri_categories.png", IsSeparator=false,},
                 new HomeMenuItem() {Id = MenuItemType.Choix_des_categories, Title =Resx.AppResources.MenuPage_SL34, IconFileName= "choix_categories.png", IsSeparator=false,},
                  new HomeMenuItem() {Id = MenuItemType.Unites_mesure, Title =Resx.AppResources.MenuPage_SL35, IconFileName= "unites_mesure.png", IsSeparator=false,},
+                 new HomeMenuItem() {Id = MenuItemType.Destinataire, Title =Resx.AppResources.MenuPage_SL36, IconFileName= "destinataires.png", IsSeparator=false,},
                  new HomeMenuItem() {Id = MenuItemType.Backup_Restore, Title =Resx.AppResources.MenuPage_SL37, IconFileName= "backup_restore.png", IsSeparator=false,},
                  new HomeMenuItem() {Id = MenuItemType.FidelityCard, Title =Resx.AppResources.MenuPage_SL38, IconFileName= "Fidelity_card_menu.png", IsSeparator=false,},
                
