@@ -19,6 +19,9 @@ namespace Android.Graphics
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) =>
             new Bitmap(src.bitmap.Resize(new SKImageInfo(dstWidth, dstHeight), filter ? SKFilterQuality.Medium : SKFilterQuality.None));
 
+        /// <summary>Frees the pixels, as Android does; the bitmap is not used afterwards.</summary>
+        public void Recycle() => bitmap.Dispose();
+
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
             using (var data = bitmap.Encode((SKEncodedImageFormat)format, quality))

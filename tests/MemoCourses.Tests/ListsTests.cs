@@ -224,6 +224,15 @@ namespace MemoCourses.Tests
             Assert.Equal(Logo(), ((ListeAchats)Card("Maison").BindingContext).ImageShop);
             Assert.Contains($"| Maison | 1 | article(s) à acheter |  -  | {2:F2} |  €", Ui.Screen);
             Assert.Equal(before, All<ListeAchats>().Single(l => l.NomListe == "Bureau").ImageShop);
+            // The card's picture loads again each time its cell shows again.
+            var shop = (StreamImageSource)First<ImageButton>(Card("Maison")).Source;
+            for (int load = 0; load < 2; load++)
+                using (var picture = shop.Stream(default).Result)
+                using (var read = new MemoryStream())
+                {
+                    picture.CopyTo(read);
+                    Assert.Equal(50, SKBitmap.Decode(read.ToArray())?.Width);
+                }
         }
 
         [Fact]

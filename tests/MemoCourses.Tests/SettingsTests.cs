@@ -317,12 +317,12 @@ namespace MemoCourses.Tests
 
             var grid = HeadlessPlatform.Find<Syncfusion.SfDataGrid.XForms.SfDataGrid>("DestListView");
             grid.TapRow(1);
-            SaveRecipient("Paul", "paul.martin@mail.fr");
+            SaveRecipient("Paul", "paul.martin@news.mail.info");
             grid.TapRow(0);
             Ui.WaitFor(() => Ui.Current is DestinataireEntry);
             Ui.Tool("delete.png");
-            Ui.WaitFor(() => Ui.Screen.Contains("# NomDest | AdresseMail\n- Paul | paul.martin@mail.fr\n"));
-            Assert.Equal("paul.martin@mail.fr", App.Database.GetDestAsync().Result.Single().AdresseMail);
+            Ui.WaitFor(() => Ui.Screen.Contains("# NomDest | AdresseMail\n- Paul | paul.martin@news.mail.info\n"));
+            Assert.Equal("paul.martin@news.mail.info", App.Database.GetDestAsync().Result.Single().AdresseMail);
         }
 
         [Fact]

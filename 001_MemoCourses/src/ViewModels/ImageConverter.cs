@@ -25,10 +25,9 @@ namespace MemoCourses.ViewModels
                 // synchronously, so it completes inline.
                 byte[] resizedbytes = ResizeImageAsync(new MemoryStream(bytes)).Result;
 
-                MemoryStream stream = new MemoryStream(resizedbytes);
-                // The lambda returns the same stream each time, so the source is read once from
-                // its current position.
-                result = ImageSource.FromStream(() => stream);
+                // Each load gets a fresh stream, so a cell shown again reads the picture from its
+                // start.
+                result = ImageSource.FromStream(() => new MemoryStream(resizedbytes));
                 
 
             }

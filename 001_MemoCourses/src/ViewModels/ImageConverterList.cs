@@ -21,11 +21,8 @@ namespace MemoCourses.ViewModels
             {
                 
 
-                MemoryStream stream = new MemoryStream(bytes);
-
-
-                // The same stream instance is handed out on every call of the factory.
-                result = ImageSource.FromStream(() => stream);
+                // A fresh stream on every call of the factory, so each load reads the whole picture.
+                result = ImageSource.FromStream(() => new MemoryStream(bytes));
 
 
             }

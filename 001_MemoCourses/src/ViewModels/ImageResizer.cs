@@ -55,7 +55,10 @@ namespace MemoCourses.ViewModels
                 // Always re-encodes as JPEG at quality 100, whatever the input format, so any
                 // transparency is lost.
                 resizedImage.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
-
+                // Frees both bitmaps' native memory, which each converted picture would otherwise
+                // keep.
+                originalImage.Recycle();
+                resizedImage.Recycle();
 
 
                 return ms.ToArray();

@@ -32,7 +32,7 @@ namespace MemoCourses.Views
         /// <summary>
         /// Paramétres utlisateur de l'application
         /// </summary>
-        Parametre parametres;
+        Parametre parametres = new Parametre();
 
         public AboutPage()
         {

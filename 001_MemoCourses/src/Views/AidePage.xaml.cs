@@ -14,7 +14,7 @@ namespace MemoCourses.Views
     {
         ObservableCollection<Parametre> DB_ParametreList;
         ReadAllParametreList dbparametre;
-        Parametre parametres;
+        Parametre parametres = new Parametre();
 
         public AidePage()
         {
@@ -24,7 +24,10 @@ namespace MemoCourses.Views
 
             DB_ParametreList = dbparametre.GetAllParametre();
 
-            parametres = DB_ParametreList[0];
+            if (DB_ParametreList.Count() != 0)
+            {
+                parametres = DB_ParametreList[0];
+            }
 
             // Set after InitializeComponent so the theme colour replaces the #455F60 default from
             // the XAML.

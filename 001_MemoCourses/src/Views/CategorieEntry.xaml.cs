@@ -95,11 +95,11 @@ namespace MemoCourses.Views
                 ReadAllArtPanierList readAllArtPanierList = new ReadAllArtPanierList();
                 DB_ArtPanierList = readAllArtPanierList.GetAllArtPanier();
 
-                // Each dependent table is matched on NomCat equal to the deleted name; rows with
-                // another spelling or case are not removed.
+                // Each dependent table is matched on NomCat equal to the stored name (the entry may
+                // have edited the bound one); rows with another spelling or case are not removed.
                 foreach (Article articlesremove in DB_ArticleList)
                 {
-                    if (articlesremove.NomCat == categorie.NomCat)
+                    if (articlesremove.NomCat == oldnomcat)
                     {
                         await App.Database.DeleteArticleAsync(articlesremove);
                     }
@@ -108,7 +108,7 @@ namespace MemoCourses.Views
                 //delete Categotri associé
                 foreach (Categotri categotriremove in DB_CategotriList)
                 {
-                    if (categotriremove.NomCat == categorie.NomCat)
+                    if (categotriremove.NomCat == oldnomcat)
                     {
                         await App.Database.DeleteCategotriAsync(categotriremove);
                     }
@@ -117,7 +117,7 @@ namespace MemoCourses.Views
                 //delete Panier associé
                 foreach (Panier panierremove in DB_PanierList)
                 {
-                    if (panierremove.NomCat == categorie.NomCat)
+                    if (panierremove.NomCat == oldnomcat)
                     {
                         await App.Database.DeletePanierAsync(panierremove);
                     }
@@ -126,7 +126,7 @@ namespace MemoCourses.Views
                 //delete ArtPanier associé
                 foreach (ArtPanier artpanierremove in DB_ArtPanierList)
                 {
-                    if (artpanierremove.NomCat == categorie.NomCat)
+                    if (artpanierremove.NomCat == oldnomcat)
                     {
                         await App.Database.DeleteArtPanierAsync(artpanierremove);
                     }

@@ -92,7 +92,7 @@ namespace MemoCourses.Views
             {
                 //EN : If destinataire's mail address does not exist
                 //FR : Si l'adresse mail du destinataire est vide
-                if (entryMail.Text == null || entryMail.Text == "")
+                if (string.IsNullOrWhiteSpace(entryMail.Text))
                 {
                     await DisplayAlert(Resx.AppResources.Attention, Resx.AppResources.DestinataireEntry_SL01, "OK");
                 }
@@ -103,9 +103,9 @@ namespace MemoCourses.Views
                     //EN : Checking if destinataire mail address is a string with a valid format
                     //FR : Vérifie si l'adresse mail du destinataire a bien une adresse mail valide
                     string email = entryMail.Text;
-                    string regexEmail = "^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,3})+)$";
-                    // Only text with non-blank characters reaches the pattern; a whitespace-only
-                    // address skips the format check here.
+                    // Any number of domain labels, each of two or more characters after the first.
+                    string regexEmail = "^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$";
+                    // A whitespace-only address was stopped above as an empty one.
                     if (!string.IsNullOrWhiteSpace(email) && !Regex.IsMatch(email, regexEmail)) 
                     {
                         await DisplayAlert(Resx.AppResources.Attention, Resx.AppResources.DestinataireEntry_SL02, "OK");

@@ -63,9 +63,10 @@ namespace MemoCourses.Views
         {
             ActivityIndicator indicator = new ActivityIndicator();
             indicator.IsRunning = true;
+            ((StackLayout)Content).Children.Insert(0, indicator);
                
             List<Images> ImageCollection = new List<Images>();
-            var result = BingImageSearch(App.imageName);
+            var result = await BingImageSearch(App.imageName);
             // A null jsonResult is the failure signal: BingImageSearch returns a default
             // SearchResult from its catch block, so every failed request ends up in the else
             // branch below.
@@ -73,16 +74,16 @@ namespace MemoCourses.Views
             {
                 ResponseModel model = JsonConvert.DeserializeObject<ResponseModel>(result.jsonResult);
 
-                // Indexes 0 to 19 are read unconditionally below, so this branch needs at least
-                // twenty results. Any count from 1 to 19 makes ImageCollection[i] throw
-                // ArgumentOutOfRangeException partway through, after the earlier buttons are
-                // already filled.
+                // Indexes 0 to 19 are read in turn below. With fewer than twenty results the first
+                // missing index ends the filling, and the buttons after it stay empty.
                 if (model.value.Count > 0)
                 {
                     for (int i = 0; i < model.value.Count; i++)
                     {
                         ImageCollection.Add(new Images { ImagePath = model.value[i].contentUrl });
                     }
+                    try
+                    {
                     //Assign pictures from bing to the grid
                     img1.Source = ImageSource.FromUri(new Uri(ImageCollection[0].ImagePath));
                     // imgPath keeps each URL at the index of its button (img1 at 0, img20 at 19)
@@ -130,6 +131,10 @@ namespace MemoCourses.Views
                     imgPath[18] = ImageCollection[18].ImagePath;
                     img20.Source = ImageSource.FromUri(new Uri(ImageCollection[19].ImagePath));
                     imgPath[19] = ImageCollection[19].ImagePath;
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                    }
 
                 }
                 else
@@ -152,11 +157,11 @@ namespace MemoCourses.Views
         }
        
         /// <summary>
-        /// Runs synchronously and is called from the UI thread. GetResponseAsync().Result blocks
-        /// until the service answers or the request throws. Any exception, including a non-success
-        /// status raised by WebRequest, is turned into an empty SearchResult rather than rethrown.
+        /// Awaits the service, so the UI thread stays free while the request runs. Any exception,
+        /// including a non-success status raised by WebRequest, is turned into an empty
+        /// SearchResult rather than rethrown.
         /// </summary>
-        static SearchResult BingImageSearch(string searchQuery)
+        static async Task<SearchResult> BingImageSearch(string searchQuery)
         {
             // API call using WebRequest
             var uriToSearch = baseURl + "?q=" + Uri.EscapeDataString(searchQuery);
@@ -167,8 +172,9 @@ namespace MemoCourses.Views
 
             try
             {
-                HttpWebResponse response1 = (HttpWebResponse)request1.GetResponseAsync().Result;
-                string json = new StreamReader(response1.GetResponseStream()).ReadToEnd();
+                using HttpWebResponse response1 = (HttpWebResponse)await request1.GetResponseAsync();
+                using StreamReader reader = new StreamReader(response1.GetResponseStream());
+                string json = reader.ReadToEnd();
 
                 // Prepare SearchResult
                 var result1 = new SearchResult()

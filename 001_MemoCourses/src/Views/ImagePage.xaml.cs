@@ -40,14 +40,13 @@ namespace MemoCourses.Views
 
             ReadAllArtPanierList dbartpanier = new ReadAllArtPanierList();
             DB_ArtPanierList = dbartpanier.GetAllArtPanier();
+            // Once per page, so each image has one tap recognizer however often the page shows.
+            InitializeImages();
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // This runs on every appearance, so each showing adds another tap recognizer to every
-            // image.
-            InitializeImages();
             App.ctrLang = 0;
         }
 

@@ -85,17 +85,16 @@ namespace MemoCourses.Views
             // KeyNotFoundException for it.
             var newPage = MenuPages[id];
 
-            // Picking the page already shown neither reassigns Detail nor closes the menu, because
-            // both steps sit inside this check.
+            // Picking the page already shown does not reassign Detail, but still closes the menu.
             if (newPage != null && Detail != newPage)
             {
                 Detail = newPage;
 
                 if (Device.RuntimePlatform == Device.Android)
                     await Task.Delay(200);
-
-                IsPresented = false;
             }
+
+            IsPresented = false;
         }
     }
 }

@@ -19,7 +19,7 @@ namespace MemoCourses.Views
     {
         private ObservableCollection<Parametre> DB_ParametreList = new ObservableCollection<Parametre>();
         ReadAllParametreList dbparametre = new ReadAllParametreList();
-        private Models.Parametre parametres;
+        private Models.Parametre parametres = new Models.Parametre();
         private ObservableCollection<Panier> DB_PanierList = new ObservableCollection<Panier>();
         ReadAllPanierList dbpanier = new ReadAllPanierList();
         private ObservableCollection<ListeAchats> DB_ListeAchatsList = new ObservableCollection<ListeAchats>();
@@ -100,7 +100,10 @@ namespace MemoCourses.Views
             SwipeSwitch.ItemsSource = DB_ParametreList;
             LogoOnOff.ItemsSource = DB_ParametreList;
             // The first record is taken as the settings record for the rest of the page.
-            parametres = DB_ParametreList[0];
+            if (DB_ParametreList.Count() != 0)
+            {
+                parametres = DB_ParametreList[0];
+            }
 
             try
             {
