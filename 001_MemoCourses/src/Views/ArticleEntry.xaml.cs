@@ -368,9 +368,9 @@ namespace MemoCourses.Views
                 {
                     // The default unit when none was chosen depends on the language setting:
                     // French when the setting is empty or FR, Italian for IT, otherwise the
-                    // English word. This reads parametres, which is set in OnAppearing only when a
-                    // Parametre row exists.
-                    if (parametres.Language == "" | parametres.Language == "FR")
+                    // English word. parametres is set in OnAppearing only when a Parametre row
+                    // exists; without one the French default is taken, as for an empty setting.
+                    if (parametres == null || parametres.Language == "" | parametres.Language == "FR")
                     {
                         _article.UniteMesure = "pièce";
                     }
@@ -427,6 +427,7 @@ namespace MemoCourses.Views
 
                         ReadAllPanierList readSessionsInformation1 = new ReadAllPanierList();
                         DB_PanierList = readSessionsInformation1.GetAllPanier();
+                        DB_ArtPanierList = new ReadAllArtPanierList().GetAllArtPanier();
                         var ListPanier = DB_PanierList.Where(x => x.Name == _article.Name);
                         foreach (var item in ListPanier)
                         {
@@ -447,7 +448,7 @@ namespace MemoCourses.Views
 
                             item.Name = _article.Name;
                             item.NomCat = _article.NomCat;
-                            item.OrdreCat = ArticleCat.OrdreCat;
+                            item.OrdreCat = ArticleCat?.OrdreCat ?? item.OrdreCat;
                             item.UniteMesure = _article.UniteMesure;
                             item.Note = _article.Note;
                             await App.Database.SavePanierAsync(item);
@@ -477,8 +478,11 @@ namespace MemoCourses.Views
                         foreach (var ArtItem in ArtPanierListFav)
                         {
                             var ArticleCat = DB_CategotriList.Where(x => x.NomListe == ArtItem.NomListe & x.NomCat == pickerCat.Title).FirstOrDefault();
-                            ArticleCat.IsActive = true;
-                            await App.Database.SaveCategotriAsync(ArticleCat);
+                            if (ArticleCat != null)
+                            {
+                                ArticleCat.IsActive = true;
+                                await App.Database.SaveCategotriAsync(ArticleCat);
+                            }
                         }
 
 
@@ -491,7 +495,7 @@ namespace MemoCourses.Views
                         {
                             var ArticleCat = DB_CategotriList.Where(x => x.NomListe == ArtItem.NomListe & x.NomCat == pickerCat.Title).FirstOrDefault();
                             ArtItem.NomCat = _article.NomCat;
-                            ArtItem.OrdreCat = ArticleCat.OrdreCat;
+                            ArtItem.OrdreCat = ArticleCat?.OrdreCat ?? ArtItem.OrdreCat;
                             ArtItem.UniteMesure = _article.UniteMesure;
                             ArtItem.Note = _article.Note;
                             await App.Database.SaveArtPanierAsync(ArtItem);
@@ -512,7 +516,7 @@ namespace MemoCourses.Views
                             }
                             ArtItem.Name = _article.Name;
                             ArtItem.NomCat = _article.NomCat;
-                            ArtItem.OrdreCat = ArticleCat.OrdreCat;
+                            ArtItem.OrdreCat = ArticleCat?.OrdreCat ?? ArtItem.OrdreCat;
                             ArtItem.UniteMesure = _article.UniteMesure;
                             ArtItem.Note = _article.Note;
                             if (DB_PanierListNewCat.Where(x => x.NomCat == ArtItem.NomCat).FirstOrDefault() != null)
@@ -527,7 +531,7 @@ namespace MemoCourses.Views
                         var ArtPanierListNewCat = DB_ArtPanierList.Where(x => x.NomCat == _article.NomCat);
                         foreach (var item in ArtPanierListNewCat)
                         {
-                            if (DB_CategotriList.Where(x => x.NomListe == item.NomListe & x.NomCat == _article.NomCat).FirstOrDefault().IsActive)
+                            if (DB_CategotriList.Where(x => x.NomListe == item.NomListe & x.NomCat == _article.NomCat).FirstOrDefault()?.IsActive == true)
                             {
                                 item.IsActive = true;
                                 await App.Database.SaveArtPanierAsync(item);
@@ -658,7 +662,7 @@ namespace MemoCourses.Views
                             {
                                 Paniers.Name = _article.Name;
                                 Paniers.NomCat = _article.NomCat;
-                                Paniers.OrdreCat = DB_CategotriList.Where(x => x.NomListe == Paniers.NomListe & x.NomCat == _article.NomCat).FirstOrDefault().OrdreCat;
+                                Paniers.OrdreCat = DB_CategotriList.Where(x => x.NomListe == Paniers.NomListe & x.NomCat == _article.NomCat).FirstOrDefault()?.OrdreCat ?? Paniers.OrdreCat;
                                 Paniers.UniteMesure = _article.UniteMesure;
                                 Paniers.Note = _article.Note;
                                 await App.Database.SavePanierAsync(Paniers);
@@ -674,7 +678,7 @@ namespace MemoCourses.Views
                             {
                                 ArtPaniers.Name = _article.Name;
                                 ArtPaniers.NomCat = _article.NomCat;
-                                ArtPaniers.OrdreCat = DB_CategotriList.Where(x => x.NomListe == ArtPaniers.NomListe & x.NomCat == _article.NomCat).FirstOrDefault().OrdreCat;
+                                ArtPaniers.OrdreCat = DB_CategotriList.Where(x => x.NomListe == ArtPaniers.NomListe & x.NomCat == _article.NomCat).FirstOrDefault()?.OrdreCat ?? ArtPaniers.OrdreCat;
                                 ArtPaniers.UniteMesure = _article.UniteMesure;
                                 ArtPaniers.Note = _article.Note;
                                 // Renaming can add a favourite for the chosen list but never
@@ -822,7 +826,7 @@ namespace MemoCourses.Views
                     {
                         Title = "Choise the product photo"
                     });
-                    Stream stream = await photo.OpenReadAsync();
+                    using Stream stream = await photo.OpenReadAsync();
                     ConvertStreamToByteArray(stream);
                     // The raw bytes are also published through App.productByte so other pages can
                     // show the picked image.

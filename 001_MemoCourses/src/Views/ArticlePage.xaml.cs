@@ -96,6 +96,11 @@ namespace MemoCourses.Views
             {
                 parametres = DB_ParametreList[0];
             }
+            else
+            {
+                // No settings row: an empty one in memory, read below as the defaults.
+                DB_ParametreList.Add(parametres = new Parametre());
+            }
             // Single | evaluates both operands; it is harmless here because comparing null with ==
             // does not throw.
             if (App.ArticleCatFilter == "" | App.ArticleCatFilter == null)
@@ -312,6 +317,7 @@ namespace MemoCourses.Views
                         // product matches.
                         if (DB_ArticleListFiltered != null)
                         {
+                            ArticleListView.IsGroupingEnabled = false;
                             ArticleListView.ItemsSource = DB_ArticleListFiltered.OrderBy(i => i.Name).ToList();
 
                         }
