@@ -80,7 +80,7 @@ namespace MemoCourses
                     if (pp.Language == "")
                     {
                         string telLangueTest;
-                        string uiCultureName = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
+                        string uiCultureName = CultureInfo.CurrentCulture.Name;
 
                         if (uiCultureName != null)
                         {
@@ -107,9 +107,9 @@ namespace MemoCourses
                     }
                     // The first access ignores any DatabaseName set by the caller and picks the
                     // file itself. A saved Language of "IT" or "FR" selects that file and anything
-                    // else selects English. With no saved Language it goes by the UI culture: "it"
-                    // selects Italian, "fr" or an unreadable culture selects French, and any other
-                    // culture keeps English.
+                    // else selects English. With no saved Language it goes by the phone's culture,
+                    // as the constructor does: "it" selects Italian, "fr" or an unreadable culture
+                    // selects French, and any other culture keeps English.
                     database = new MemoCoursesDatabase(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), DatabaseName));
 
 
@@ -131,7 +131,7 @@ namespace MemoCourses
             // The resource is found by substring match, and the first match wins. First throws
             // InvalidOperationException when no embedded resource name contains filename.
             string resourceName = Assembly.GetExecutingAssembly().GetManifestResourceNames().First(s => s.Contains(filename));
-            Stream resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
+            using Stream resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
             string targetPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), filename);
 
             // An existing file is never overwritten, so user data survives restarts. A newer
@@ -464,11 +464,11 @@ namespace MemoCourses
             }
             catch (Exception)
             {
-
+                throw;
             }
 
-            // Runs even after a swallowed failure. Without a cached account it leaves IsSignedIn
-            // false.
+            // Any other failure is passed on to the caller, which shows it. Without a cached
+            // account this leaves IsSignedIn false.
             await InitializeGraphClientAsync();
 
         }
@@ -542,8 +542,8 @@ namespace MemoCourses
                                     new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", result.AccessToken);
                             }));
 
-                    // If fetching the profile throws, the exception is swallowed and IsSignedIn
-                    // keeps its previous value.
+                    // If fetching the profile throws, the exception is passed on to the caller and
+                    // IsSignedIn keeps its previous value.
                     await GetUserInfo();
 
                     IsSignedIn = true;
@@ -556,6 +556,7 @@ namespace MemoCourses
             }
             catch (Exception)
             {
+                throw;
             }
 
         }

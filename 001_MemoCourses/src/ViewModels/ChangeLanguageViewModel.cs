@@ -58,10 +58,10 @@ namespace MemoCourses.ViewModels
                     // set.
                     if (SelectedLanguage.CI != "fr" && SelectedLanguage.CI != "it" && SelectedLanguage.CI != "en" ) { SelectedLanguage.CI = "en"; }
                     LocalizationResourceManager.Instance.SetCulture(CultureInfo.GetCultureInfo(SelectedLanguage.CI));
-                    // ChangeLanguage is not awaited, but it runs synchronously up to its first
-                    // await, so parametres.Language already holds the new upper-case code when the
-                    // switch below reads it.
-                    ChangeLanguage();
+                    // ChangeLanguage is awaited, so its saves into the three files are done and
+                    // parametres.Language holds the new upper-case code when the switch below
+                    // reads it and sets the path.
+                    await ChangeLanguage();
                     switch (parametres.Language)
                     {
                         case "FR":
@@ -108,7 +108,7 @@ namespace MemoCourses.ViewModels
         }
 
        
-        private async void ChangeLanguage()
+        private async Task ChangeLanguage()
         {
             App.ctrLang = 0;
             Languages = new ObservableCollection<Language>
@@ -185,7 +185,7 @@ namespace MemoCourses.ViewModels
             var assembly = Assembly.GetExecutingAssembly();
             string resoursename = assembly.GetManifestResourceNames().First<string>(s => s.Contains(filename));
 
-            Stream inputStream = assembly.GetManifestResourceStream(resoursename);
+            using Stream inputStream = assembly.GetManifestResourceStream(resoursename);
             string outputfilename = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), filename);
 
             if (!File.Exists(outputfilename))

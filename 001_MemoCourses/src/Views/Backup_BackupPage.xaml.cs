@@ -32,8 +32,7 @@ namespace MemoCourses.Views
         ReadAllArtPanierList dbartpanier = new ReadAllArtPanierList();
 
         /// <summary>
-        /// Set in OnAppearing from the first Parametre row, and later read for the wallpaper name
-        /// during restore.
+        /// Set in OnAppearing from the first Parametre row, for the language.
         /// </summary>
         Parametre parametres;
         Uri uri;
@@ -58,8 +57,8 @@ namespace MemoCourses.Views
             if (DB_ParametreList.Count() != 0) { parametres = DB_ParametreList[0]; }
 
             // The language code picks the filter label and the database file. Any code other than
-            // FR or IT, null included, falls to the English defaults.
-            switch (parametres.Language)
+            // FR or IT, null included (no Parametre row), falls to the English defaults.
+            switch (parametres?.Language)
             {
                 case "FR":
                     App.CatFilter = "Tout";
@@ -149,15 +148,19 @@ namespace MemoCourses.Views
                     {
                         fileStream = await App.GraphClient.Me.Drive.Special.AppRoot.ItemWithPath(App.DatabaseName).Content.Request().GetAsync();
 
+                        // The whole download is read into memory first, so a failed download
+                        // leaves the local database as it was. The content stream is then closed.
+                        var download = new MemoryStream();
+                        using (fileStream) { fileStream.CopyTo(download); }
+
                         // File.Create truncates the existing local database and writes the
                         // download over it. The schema steps below then open that file through
                         // App.DB_PATH.
                         using (var destination = File.Create(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), dbName))))
                         {
-                            // Rewinds to the start before copying. This relies on the returned
-                            // content stream supporting Seek.
-                            fileStream.Seek(0, SeekOrigin.Begin);
-                            fileStream.CopyTo(destination);
+                            // Rewinds the copy in memory to the start before writing it.
+                            download.Seek(0, SeekOrigin.Begin);
+                            download.CopyTo(destination);
                         }
                     }
                     else
@@ -348,9 +351,9 @@ namespace MemoCourses.Views
 
                 try
                 {
-                    // If parametres cannot be read, the default wallpaper name is used, and that
-                    // maps to the default bar colour below.
-                    imageName = parametres.WallpaperName;
+                    // The wallpaper is read from the restored database. If it cannot be read, the
+                    // default wallpaper name is used, and that maps to the default bar colour below.
+                    imageName = dbparametre.GetAllParametre()[0].WallpaperName;
                 }
                 catch
                 {

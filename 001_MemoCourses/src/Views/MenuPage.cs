@@ -149,7 +149,7 @@ namespace MemoCourses.Views
             // The first manifest resource whose name contains the file name is used; First throws
             // if none matches.
             string CurDBName = Assembly.GetExecutingAssembly().GetManifestResourceNames().First(s => s.Contains(filename));
-            Stream fromStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(CurDBName);
+            using Stream fromStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(CurDBName);
 
             // An existing file is never overwritten, so the bundled copy is installed only once
             // and user data survives later calls.
