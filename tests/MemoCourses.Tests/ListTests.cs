@@ -124,6 +124,7 @@ namespace MemoCourses.Tests
             Round("add");
             Until(() => Ui.Current is ArtPanierArticlePage);
             See("# Fruits\n- [] | Poires | [ ]\n- [image] | Pommes | [ ]\n# Boissons\n- [image] | Eau | [ ]");
+            Assert.Equal(SKColors.Blue, Popup("Eau"));
             Tick("Pommes");
             See("Pommes | 1 | [x]");
             Tick("Eau");
@@ -136,6 +137,12 @@ namespace MemoCourses.Tests
             All<SearchBar>(Ui.Current).First().Text = "po";
             See("# Fruits\n- [] | Poires | [ ]\n- [image] | Pommes | 1 | [x]");
             Assert.DoesNotContain("Eau", Ui.Screen);
+            // An item edited during a search comes back as the search, in a plain list.
+            Swipe("Pommes", "Edit");
+            Until(() => Ui.Current is PanierEntry);
+            Ui.Tool("save.png");
+            See("Picker Tout: \n- [image] | Pommes | 1 | [x]");
+            Assert.Contains("SearchBar: Pommes", Ui.Screen);
             All<SearchBar>(Ui.Current).First().Text = "";
             All<Picker>(Ui.Current).First().SelectedItem = "Boissons";
             Assert.DoesNotContain("Pommes", Ui.Screen);
@@ -167,6 +174,17 @@ namespace MemoCourses.Tests
             tabs = (ArtPanierPage)Ui.Current.Parent;
             tabs.CurrentPage = tabs.Children[1];
             See("- [image] | Eau | [ ]\n- [] | Poires | 1 | [x]\n- [image] | Pommes | 1 | [x]");
+
+            // Opened on a category chosen on the favourites, the sort by category shows every article.
+            Do(tabs.Navigation.PopAsync());
+            Round("add");
+            Until(() => Ui.Current is ArtPanierFavoriPage);
+            All<Picker>(Ui.Current).First().SelectedItem = "Boissons";
+            tabs = (ArtPanierPage)Ui.Current.Parent;
+            tabs.CurrentPage = tabs.Children[1];
+            See("Picker Boissons");
+            Ui.Tool("Trier par catégorie");
+            See("# Fruits\n- [] | Poires | 1 | [x]\n- [image] | Pommes | 1 | [x]\n# Boissons\n- [image] | Eau | [ ]");
 
             // Its + opens the editor on a new article, which has nothing to delete.
             Ui.Tool("plus.png");

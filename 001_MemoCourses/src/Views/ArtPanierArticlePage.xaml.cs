@@ -99,8 +99,8 @@ namespace MemoCourses.Views
                 }
             }
 
-            if (DB_ParametreList[0].NameTextSize == null) { DB_ParametreList[0].NameTextSize = "18"; }
-            nametextsize = Convert.ToDouble(DB_ParametreList[0].NameTextSize);
+            if (parametres.NameTextSize == null) { parametres.NameTextSize = "18"; }
+            nametextsize = Convert.ToDouble(parametres.NameTextSize);
 
             artPanierSearchBar.BackgroundColor = Color.FromHex(App.colorChkBox);
 
@@ -137,10 +137,9 @@ namespace MemoCourses.Views
                 // build achat list
                 if (!(App.AchatCatFilter == "Tout" || App.AchatCatFilter == "Tutto" || App.AchatCatFilter == "All"))
                 {
-                    // DB_AchatsListCat is the list last set while "all" was chosen, and it may
-                    // alias DB_AchatsList. This list only feeds the name search used when a
-                    // searched item was handed over.
-                    foreach (Achat achat in DB_AchatsListCat)
+                    // This list only feeds the name search used when a searched item was
+                    // handed over, so it holds the names of the filtered category.
+                    foreach (Achat achat in DB_AchatsList.Where(x => x.NomCat == App.AchatCatFilter))
                     {
                         achatList.Add(achat.Name);
                     }
@@ -203,7 +202,7 @@ namespace MemoCourses.Views
                             {
                                 // DB_AchatsListCat now refers to the same instance as
                                 // DB_AchatsList, so each later GetAllAchat Clear also empties and
-                                // refills it. menuSortCat_Clicked relies on this shared list.
+                                // refills it.
                                 DB_AchatsListCat = DB_AchatsList;
 
                                 // SortCat "T" means grouped by category; "F" is set by the
@@ -298,8 +297,8 @@ namespace MemoCourses.Views
 
                         if (DB_AchatListFiltered != null)
                         {
-                            // The filtered result is shown alphabetically even when grouping is
-                            // enabled on the ListView.
+                            // The filtered result is shown alphabetically, without grouping.
+                            ArtPanierListView.IsGroupingEnabled = false;
                             ArtPanierListView.ItemsSource = DB_AchatListFiltered.OrderBy(i => i.Name).ToList();
                         }
                         else
@@ -414,6 +413,7 @@ namespace MemoCourses.Views
                     {
                         achat.TotalVisible = false;
                     }
+                    artpanier.TotalVisible = achat.TotalVisible;
 
                     // The tick box takes the current app colour on every change.
                     artpanier.ColorChkBox = App.colorChkBox;
@@ -779,10 +779,8 @@ namespace MemoCourses.Views
                         article = DB_ArticleList.Where(x => x.Name == name).FirstOrDefault();
                     }
 
-                    // An article still missing after the reload makes this line throw. The empty
-                    // catch below then leaves DB_AchatsList holding only the rows copied before
-                    // the failure.
-                    imageart = article.ImageArt;
+                    // An article still missing after the reload leaves the row without a picture.
+                    imageart = article?.ImageArt;
 
                     // Each row takes the current page text size, so a changed setting applies on
                     // the next rebuild.
@@ -813,7 +811,7 @@ namespace MemoCourses.Views
 
           
             // re-arrange achat list
-            _groupingCollectionNomCat = new ObservableGroupingCollection<string, Models.Achat>(DB_AchatsListCat);
+            _groupingCollectionNomCat = new ObservableGroupingCollection<string, Models.Achat>(DB_AchatsList);
 
             _groupingCollectionNomCat.ArrangeItems(new CatSorter(), x => x.NomCat);
 
@@ -839,6 +837,7 @@ namespace MemoCourses.Views
                     pickerCat.Title = "All";
                     break;
             }
+            App.AchatCatFilter = pickerCat.Title;
 
             ArtPanierListView.ItemsSource = GroupedAchats;
 
@@ -902,6 +901,7 @@ namespace MemoCourses.Views
                     pickerCat.Title = "All";
                     break;
             }
+            App.AchatCatFilter = pickerCat.Title;
 
             ArtPanierListView.ItemsSource = DB_AchatsList.OrderBy(i => i.Name).ToList();
 

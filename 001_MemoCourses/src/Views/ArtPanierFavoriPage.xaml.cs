@@ -122,12 +122,10 @@ namespace MemoCourses.Views
                 App.AchatMem = null;
                 artPanierSearchBar.Text = null;
 
-                // With a category filter, names come from DB_AchatsListCat. After any
-                // all-categories view, that field is the same instance as DB_AchatsList, so
-                // GetAllAchat refills it too. Before such a view, it is empty.
+                // With a category filter, names come from the items of that category.
                 if (App.AchatFavCatFilter != "Tout" && App.AchatFavCatFilter != "Tutto"  && App.AchatFavCatFilter != "All")
                 {
-                    foreach (var i in DB_AchatsListCat)
+                    foreach (var i in DB_AchatsList.Where(x => x.NomCat == App.AchatFavCatFilter))
                         achatList.Add(i.Name);
                 }
                 else
@@ -242,6 +240,7 @@ namespace MemoCourses.Views
                             DB_AchatListFiltered.Add(DBachat);
                         }
                         
+                        ArtPanierListView.IsGroupingEnabled = false;
                         if (DB_AchatListFiltered != null)
                             ArtPanierListView.ItemsSource = (DB_AchatListFiltered.OrderBy(i => i.Name)).ToList();
                         else
@@ -348,6 +347,7 @@ namespace MemoCourses.Views
                         achat.TotalVisible = true;
                     else
                         achat.TotalVisible = false;
+                    DBartpanier.TotalVisible = achat.TotalVisible;
 
                     DBartpanier.ColorChkBox = App.colorChkBox;
                 }
@@ -678,15 +678,14 @@ namespace MemoCourses.Views
                     
                     // Images are held by Article, looked up by name. If the name is missing from
                     // the cached list, that list is reloaded once. If the name is still missing,
-                    // reading ImageArt throws, and the empty catch ends the loop with only the
-                    // items added so far.
+                    // the item is shown without a picture.
                     var DBarticlelistimage = DB_ArticleList.Where(x => x.Name == articlename).FirstOrDefault();
                     if (DBarticlelistimage == null)
                     {
                         DB_ArticleList = dbarticle.GetAllArticle();
                         DBarticlelistimage = DB_ArticleList.Where(x => x.Name == articlename).FirstOrDefault();
                     }
-                    articleimage = DBarticlelistimage.ImageArt;
+                    articleimage = DBarticlelistimage?.ImageArt;
                     
                     DB_AchatsList.Add(new Achat()
                     {
@@ -726,9 +725,8 @@ namespace MemoCourses.Views
             DB_ParametreList[0].SortCatFav = "T";
             await App.Database.SaveParametreAsync(DB_ParametreList[0]);
 
-            // This groups DB_AchatsListCat, which is the same instance as DB_AchatsList after an
-            // all-categories view.
-            _groupingCollectionNomCat = new ObservableGroupingCollection<string, Achat>(DB_AchatsListCat);
+            // The sort shows all categories, so every item is grouped.
+            _groupingCollectionNomCat = new ObservableGroupingCollection<string, Achat>(DB_AchatsList);
             _groupingCollectionNomCat.ArrangeItems(new CatSorter(), c => c.NomCat);
             GroupedAchats = _groupingCollectionNomCat.Items;
             ArtPanierListView.IsGroupingEnabled = true;
@@ -741,6 +739,7 @@ namespace MemoCourses.Views
                 case "IT": pickerCat.Title = "Tutto"; break;
                 default: pickerCat.Title = "All"; break;
             }
+            App.AchatFavCatFilter = pickerCat.Title;
 
             ArtPanierListView.ItemsSource = GroupedAchats;
 
@@ -785,6 +784,7 @@ namespace MemoCourses.Views
                 case "IT": pickerCat.Title = "Tutto"; break;
                 default: pickerCat.Title = "All"; break;
             }
+            App.AchatFavCatFilter = pickerCat.Title;
             ArtPanierListView.ItemsSource = (DB_AchatsList.OrderBy(i => i.Name)).ToList();
             
             // Remplissage du pickerCat avec les Categotri
