@@ -205,6 +205,11 @@ namespace MemoCourses.Tests
             See("# Fruits\n- [image] | Pommes | 2 | kg | SfNumericTextBox: ");
             See($"[x]\nTotal :\n{3f:N}");
             Assert.DoesNotContain("Eau", Ui.Screen);
+
+            // A cart row whose article is no longer in the catalogue still shows, with no picture.
+            App.Database.DeleteArticleAsync(App.Database.GetArticleAsync().Result.Single(a => a.Name == "Pommes")).Wait();
+            Show(1);
+            See("# Fruits\n- [] | Pommes | 2 | kg");
         }
 
         [Fact]

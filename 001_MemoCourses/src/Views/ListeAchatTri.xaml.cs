@@ -33,7 +33,8 @@ namespace MemoCourses.Views
             DB_ListeAchatsList = dblisteachats.GetAllListeAchats();
             if (DB_ListeAchatsList.Count == 0)
             {
-                ListeAchatsListView.ItemsSource = await App.Database.GetListeAchatsAsync();
+                // The lists read here are the ones the save renumbers.
+                ListeAchatsListView.ItemsSource = DB_ListeAchatsListSorted_Save = new ObservableCollection<ListeAchats>(await App.Database.GetListeAchatsAsync());
             }
             else
             {

@@ -26,10 +26,10 @@ namespace MemoCourses.Views
             }
             catch
             {
-                // A single retry after a blocking four-second wait on the UI thread. If the second
-                // read also throws, the exception escapes this async void method and nothing here
-                // catches it.
-                Task.Delay(4000).Wait();
+                // A single retry after a four-second wait that does not block the UI thread. If the
+                // second read also throws, the exception escapes this async void method and nothing
+                // here catches it.
+                await Task.Delay(4000);
                 this.DB_ParametreList = this.dbparametre.GetAllParametre();
             }
             // Taken before the count check so that parametres is assigned on both paths; the two

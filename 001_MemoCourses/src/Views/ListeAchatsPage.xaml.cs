@@ -671,9 +671,12 @@ namespace MemoCourses.Views
                                 Title = "Choisissez une photo"
                             });
 
-                            // If the picker is cancelled, file is null and this call throws. The
-                            // empty catch below absorbs it, so nothing is saved.
-                            var stream = await file.OpenReadAsync();
+                            // If the picker is cancelled, file is null and nothing is saved.
+                            if (file == null)
+                            {
+                                return;
+                            }
+                            using var stream = await file.OpenReadAsync();
 
                             // Fills the ImageByte field that the resize on the next line reads.
                             // The order of these two calls must be kept.
@@ -703,8 +706,11 @@ namespace MemoCourses.Views
 
                             }
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            // An unreadable photo, a failed resize or save leaves the logo as it
+                            // was and says so.
+                            await DisplayAlert(AppResources.Attention, ex.Message, "OK");
                         }
                     }
                 }

@@ -88,7 +88,7 @@ namespace MemoCourses.Views
             DB_PanierList = dbpanier.GetAllPanier();
             if (DB_PanierList == null)
             {
-                PanierListView.ItemsSource = await App.Database.GetPanierAsync();
+                DB_PanierList = new ObservableCollection<Panier>(await App.Database.GetPanierAsync());
             }
             // The rows of the current list are gathered into pan, but pan is not read again in
             // this method.
@@ -104,14 +104,14 @@ namespace MemoCourses.Views
             //--------------------
             try
             {
-                // If the first settings read throws, the UI thread blocks for 4 seconds and tries
-                // once more. An exception on the second try is not caught and escapes this async
-                // void handler.
+                // If the first settings read throws, the page waits 4 seconds without blocking the
+                // UI thread and tries once more. An exception on the second try is not caught and
+                // escapes this async void handler.
                 DB_ParametreList = dbparametre.GetAllParametre();
             }
             catch
             {
-                Task.Delay(4000).Wait();
+                await Task.Delay(4000);
                 DB_ParametreList = dbparametre.GetAllParametre();
             }
             // Only the first settings row is used. If there is none, the user is warned and a row
@@ -241,8 +241,8 @@ namespace MemoCourses.Views
             _groupingCollectionNomCat.ArrangeItems(new CatSorter(), x => x.NomCat);
             GroupedAchats = _groupingCollectionNomCat.Items;
 
-            // Nothing assigns null to DB_PanierList between here and its earlier read, so this
-            // check depends only on what GetAllPanier returned.
+            // DB_PanierList is filled from the async read above when GetAllPanier returns null,
+            // so it is not null here and the grouped items are shown.
             if (DB_PanierList == null)
             {
                 PanierListView.ItemsSource = await App.Database.GetPanierAsync();
@@ -329,10 +329,11 @@ namespace MemoCourses.Views
             }
 
             // The swipe hint runs at most once per app session, because App.displaySwipeHelper is
-            // set afterwards. It runs only when there are bought items and the user has not hidden
-            // the hint.
+            // set as it starts, so a return to the page while it runs starts no second one. It
+            // runs only when there are bought items and the user has not hidden the hint.
             if (GroupedAchats.Count > 0 && App.displaySwipeHelper == false && parametres.HideSwipeHelper == false)
             {
+                App.displaySwipeHelper = true;
                 // The hint alternates between the edit and delete pictures every 2 seconds until
                 // stopHelpScreen becomes true. Nothing in this file sets stopHelpScreen, so the
                 // await here can last as long as the page stays open, and the wallpaper step below
@@ -373,7 +374,6 @@ namespace MemoCourses.Views
                     btnDeleteHelpScreen.IsVisible = false;
 
                 }
-                App.displaySwipeHelper = true;
             }
 
             //-------------

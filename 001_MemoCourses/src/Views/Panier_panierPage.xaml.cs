@@ -60,9 +60,10 @@ namespace MemoCourses.Views
             }
             catch
             {
-                // If the first read of the parameters throws, the thread blocks for four seconds
-                // and reads once more; a second failure is not caught and ends this handler.
-                Task.Delay(4000).Wait();
+                // If the first read of the parameters throws, the page waits four seconds without
+                // blocking the thread and reads once more; a second failure is not caught and ends
+                // this handler.
+                await Task.Delay(4000);
                 DB_ParametreList = dbparametre.GetAllParametre();
             }
             // At least one Parametre row must exist; only the first row is used for every setting
@@ -99,7 +100,7 @@ namespace MemoCourses.Views
 
             if (DB_PanierList == null)
             {
-                PanierListView.ItemsSource = await App.Database.GetPanierAsync();
+                DB_PanierList = new ObservableCollection<Models.Panier>(await App.Database.GetPanierAsync());
             }
 
             // This counts every row of the current list whether it is In or Out, so an empty
@@ -195,8 +196,9 @@ namespace MemoCourses.Views
                     string _colorchkbox = item.ColorChkBox;
 
                     // The picture comes from the first article with the same name; articles and
-                    // cart rows are matched by Name only.
-                    _image = DB_ArticleList.Where(x => x.Name == _itemname).FirstOrDefault().ImageArt;
+                    // cart rows are matched by Name only. With no such article the row has no
+                    // picture.
+                    _image = DB_ArticleList.Where(x => x.Name == _itemname).FirstOrDefault()?.ImageArt;
 
                     // A stored quantity of zero is shown and counted as one. For example, quantity
                     // 0 at price 2.50 adds 2.50 to the total, not 0.
@@ -365,8 +367,8 @@ namespace MemoCourses.Views
                     total_Achats = 0;
                     foreach (Models.Panier item in enwork)
                     {
-                        // Unlike the display step, a stored quantity of zero counts as zero here.
-                        total_Achats = total_Achats + (item.QteArt * item.Prix);
+                        // As in the display step, a stored quantity of zero counts as one.
+                        total_Achats = total_Achats + ((item.QteArt == 0 ? 1 : item.QteArt) * item.Prix);
                     }
                     if (total_Achats == 0)
                     {
@@ -491,7 +493,7 @@ namespace MemoCourses.Views
 
                 if (DB_PanierList == null)
                 {
-                    PanierListView.ItemsSource = await App.Database.GetPanierAsync();
+                    DB_PanierList = new ObservableCollection<Models.Panier>(await App.Database.GetPanierAsync());
                 }
 
                 IEnumerable<Models.Panier> filteredByArticle = DB_PanierList.Where(x => x.NomListe == App.currentListeAchat); // filtre Test if Achats is empty
@@ -587,7 +589,7 @@ namespace MemoCourses.Views
 
             if (DB_PanierList == null)
             {
-                PanierListView.ItemsSource = await App.Database.GetPanierAsync();
+                DB_PanierList = new ObservableCollection<Models.Panier>(await App.Database.GetPanierAsync());
             }
 
             IEnumerable<Models.Panier> filteredByArticle2 = DB_PanierList.Where(x => x.NomListe == App.currentListeAchat); // filtre Test if Achats is empty
@@ -703,7 +705,7 @@ namespace MemoCourses.Views
                     total_Achats = 0;
                     foreach (Models.Panier item in enwork)
                     {
-                        total_Achats = total_Achats + (item.QteArt * item.Prix);
+                        total_Achats = total_Achats + ((item.QteArt == 0 ? 1 : item.QteArt) * item.Prix);
                     }
                     if (total_Achats == 0)
                     {
