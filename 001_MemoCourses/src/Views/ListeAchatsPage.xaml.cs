@@ -708,8 +708,8 @@ namespace MemoCourses.Views
                         }
                         catch (Exception ex)
                         {
-                            // An unreadable photo, a failed resize or save leaves the logo as it
-                            // was and says so.
+                            // An unreadable photo, a failed resize or a failed save stores no new
+                            // logo, and the user is told why.
                             await DisplayAlert(AppResources.Attention, ex.Message, "OK");
                         }
                     }
