@@ -464,11 +464,11 @@ namespace MemoCourses
             }
             catch (Exception)
             {
+                // Any other failure is passed on to the caller, which shows it.
                 throw;
             }
 
-            // Any other failure is passed on to the caller, which shows it. Without a cached
-            // account this leaves IsSignedIn false.
+            // Without a cached account this leaves IsSignedIn false.
             await InitializeGraphClientAsync();
 
         }
