@@ -151,9 +151,10 @@ namespace MemoCourses.Views
                 await DisplayAlert(AppResources.Attention, AppResources.ImageBingPage_L02, "OK");
                 await Navigation.PopAsync();
             }
-            // The indicator is stopped on every path that does not throw, including after the page
-            // has been popped.
+            // The indicator is stopped and taken off the page on every path that does not throw,
+            // including after the page has been popped, so a later search adds no second one.
             indicator.IsRunning = false;
+            ((StackLayout)Content).Children.Remove(indicator);
         }
        
         /// <summary>
